@@ -28,9 +28,9 @@ public class ChaseMode : MonoBehaviour
 	// Members.
 	private void Awake()
 	{
-		m_sSuccessMessage = HutchCore.Localise(m_sSuccessMessage, k_sLanguageSheet);
-		m_sFailMessage = HutchCore.Localise(m_sFailMessage, k_sLanguageSheet);
-		m_sGettingAwayMessage = HutchCore.Localise(m_sGettingAwayMessage, k_sLanguageSheet);
+		m_sSuccessMessage = ZalnoviaCore.Localise(m_sSuccessMessage, k_sLanguageSheet);
+		m_sFailMessage = ZalnoviaCore.Localise(m_sFailMessage, k_sLanguageSheet);
+		m_sGettingAwayMessage = ZalnoviaCore.Localise(m_sGettingAwayMessage, k_sLanguageSheet);
 
 		m_ingameHUD = GetComponent<IngameHUD>();
 	}

@@ -13,8 +13,8 @@ public class ControlManager : MonoBehaviour
         m_controls = new MonoBehaviour[7];
 
         m_controls[(int)GameManager.EControlType.kDPad] = GetComponent<TouchDPadControl>();
-        m_controls[(int)GameManager.EControlType.kJoypad] = GetComponent<TouchJoyPadControl>();
-        m_controls[(int)GameManager.EControlType.kSlider] = GetComponent<TouchSliderBarControl>();
+        m_controls[(int)GameManager.EControlType.kJoyPad] = GetComponent<TouchJoyPadControl>();
+        m_controls[(int)GameManager.EControlType.kSliderBar] = GetComponent<TouchSliderBarControl>();
         m_controls[(int)GameManager.EControlType.kFollow] = GetComponent<TouchFollowControl>();
         // Follow and Push share one TouchFollowControl; SelectControlType tells them apart by its
         // flags, so the slot is the same component twice.
@@ -117,9 +117,9 @@ public class ControlManager : MonoBehaviour
 
     public void SetControlsLeftHanded(bool bIsControlLeftHanded)
     {
-        if (m_controls[(int)GameManager.EControlType.kJoypad])
+        if (m_controls[(int)GameManager.EControlType.kJoyPad])
         {
-            TouchJoyPadControl joypadControl = m_controls[(int)GameManager.EControlType.kJoypad] as TouchJoyPadControl;
+            TouchJoyPadControl joypadControl = m_controls[(int)GameManager.EControlType.kJoyPad] as TouchJoyPadControl;
             // Handedness is read from which half the joypad centre sits in, as a 0 to 1 fraction
             // of width.
             bool bCurrentlyLeftHanded = (joypadControl.m_fJoypadCentreX < 0.5f);

@@ -50,14 +50,14 @@ public class EscapeMode : MonoBehaviour
 		// once per instance, which would re-localise an already translated string.
 		if( !g_bLocalisedGlobals )
 		{
-			g_sCountdownEndString = HutchCore.Localise(g_sCountdownEndString, k_sLanguageSheet);
+			g_sCountdownEndString = ZalnoviaCore.Localise(g_sCountdownEndString, k_sLanguageSheet);
 			g_bLocalisedGlobals = true;
 		}
 
-		m_sSuccessMessage = HutchCore.Localise(m_sSuccessMessage, k_sLanguageSheet);
-		m_sFailMessage = HutchCore.Localise(m_sFailMessage, k_sLanguageSheet);
-		m_sRunningOutOfTimeMessage = HutchCore.Localise(m_sRunningOutOfTimeMessage, k_sLanguageSheet);
-		m_sCheckpointMessage = HutchCore.Localise(m_sCheckpointMessage, k_sLanguageSheet);
+		m_sSuccessMessage = ZalnoviaCore.Localise(m_sSuccessMessage, k_sLanguageSheet);
+		m_sFailMessage = ZalnoviaCore.Localise(m_sFailMessage, k_sLanguageSheet);
+		m_sRunningOutOfTimeMessage = ZalnoviaCore.Localise(m_sRunningOutOfTimeMessage, k_sLanguageSheet);
+		m_sCheckpointMessage = ZalnoviaCore.Localise(m_sCheckpointMessage, k_sLanguageSheet);
 
 		m_ingameHUD = GetComponent<IngameHUD>();
 		// Disabling stops Update, but the allocation below still runs, and a null checkpoint array

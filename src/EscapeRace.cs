@@ -34,7 +34,7 @@ public class EscapeRace : MonoBehaviour
 	private void Awake()
 	{
 		for(int i=0; i < m_sRacePositionMessages.Length; i++)
-			m_sRacePositionMessages[i] = HutchCore.Localise(m_sRacePositionMessages[i], k_sLanguageSheet);
+			m_sRacePositionMessages[i] = ZalnoviaCore.Localise(m_sRacePositionMessages[i], k_sLanguageSheet);
 
 		m_escapeMode = GetComponent<EscapeMode>();
 		m_ingameHUD = GetComponent<IngameHUD>();

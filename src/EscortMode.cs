@@ -30,10 +30,10 @@ public class EscortMode : MonoBehaviour
 	// Members.
 	private void Awake()
 	{
-		m_sSuccessMessage = HutchCore.Localise(m_sSuccessMessage, k_sLanguageSheet);
-		m_sFailMessage = HutchCore.Localise(m_sFailMessage, k_sLanguageSheet);
-		m_sFelonsArresetedMessage = HutchCore.Localise(m_sFelonsArresetedMessage, k_sLanguageSheet);
-		m_sGettingAwayMessage = HutchCore.Localise(m_sGettingAwayMessage, k_sLanguageSheet);
+		m_sSuccessMessage = ZalnoviaCore.Localise(m_sSuccessMessage, k_sLanguageSheet);
+		m_sFailMessage = ZalnoviaCore.Localise(m_sFailMessage, k_sLanguageSheet);
+		m_sFelonsArresetedMessage = ZalnoviaCore.Localise(m_sFelonsArresetedMessage, k_sLanguageSheet);
+		m_sGettingAwayMessage = ZalnoviaCore.Localise(m_sGettingAwayMessage, k_sLanguageSheet);
 
 		m_ingameHUD = GetComponent<IngameHUD>();
 	}

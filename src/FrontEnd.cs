@@ -282,63 +282,63 @@ public class FrontEnd : MonoBehaviour, IGuiScreenController
         // Localise all the text if we have data
         for (int i = 0; i < m_rankList.Length; ++i)
         {
-            m_rankList[i].m_sName = HutchCore.Localise(m_rankList[i].m_sName, k_sFELanguageSheet);
+            m_rankList[i].m_sName = ZalnoviaCore.Localise(m_rankList[i].m_sName, k_sFELanguageSheet);
         }
 
         for (int i = 0; i < m_sHints.Length; ++i)
         {
-            m_sHints[i] = HutchCore.Localise(m_sHints[i], k_sHintsLanguageSheet);
+            m_sHints[i] = ZalnoviaCore.Localise(m_sHints[i], k_sHintsLanguageSheet);
         }
         for (int i = 0; i < m_sTutorialHints.Length; ++i)
         {
-            m_sTutorialHints[i] = HutchCore.Localise(m_sTutorialHints[i], k_sHintsLanguageSheet);
+            m_sTutorialHints[i] = ZalnoviaCore.Localise(m_sTutorialHints[i], k_sHintsLanguageSheet);
         }
 
         for (int i = 0; i < m_lockedPanels.Length; ++i)
         {
             for (int j = 0; j < m_lockedPanels[i].m_texts.Length; ++j)
             {
-                m_lockedPanels[i].m_texts[j].m_sText = HutchCore.Localise(m_lockedPanels[i].m_texts[j].m_sText, k_sFELanguageSheet);
+                m_lockedPanels[i].m_texts[j].m_sText = ZalnoviaCore.Localise(m_lockedPanels[i].m_texts[j].m_sText, k_sFELanguageSheet);
             }
         }
 
-        m_garageScreenButton.m_text = HutchCore.Localise(m_garageScreenButton.m_text, k_sFELanguageSheet);
-        m_missionScreenButton.m_text = HutchCore.Localise(m_missionScreenButton.m_text, k_sFELanguageSheet);
-        m_cartScreenButton.m_text = HutchCore.Localise(m_cartScreenButton.m_text, k_sFELanguageSheet);
+        m_garageScreenButton.m_text = ZalnoviaCore.Localise(m_garageScreenButton.m_text, k_sFELanguageSheet);
+        m_missionScreenButton.m_text = ZalnoviaCore.Localise(m_missionScreenButton.m_text, k_sFELanguageSheet);
+        m_cartScreenButton.m_text = ZalnoviaCore.Localise(m_cartScreenButton.m_text, k_sFELanguageSheet);
 
-        m_sDonutInterstitialTopText = HutchCore.Localise(m_sDonutInterstitialTopText, k_sFELanguageSheet);
-        m_sDonutInterstitialBottomText = HutchCore.Localise(m_sDonutInterstitialBottomText, k_sFELanguageSheet);
-        m_sDonutInterstitialTopTextReminder = HutchCore.Localise(m_sDonutInterstitialTopTextReminder, k_sFELanguageSheet);
-        m_sDonutInterstitialMiddleTextReminder =HutchCore.Localise( m_sDonutInterstitialMiddleTextReminder, k_sFELanguageSheet);
-        m_sDonutInterstitialBottomTextReminder = HutchCore.Localise(m_sDonutInterstitialBottomTextReminder, k_sFELanguageSheet);
+        m_sDonutInterstitialTopText = ZalnoviaCore.Localise(m_sDonutInterstitialTopText, k_sFELanguageSheet);
+        m_sDonutInterstitialBottomText = ZalnoviaCore.Localise(m_sDonutInterstitialBottomText, k_sFELanguageSheet);
+        m_sDonutInterstitialTopTextReminder = ZalnoviaCore.Localise(m_sDonutInterstitialTopTextReminder, k_sFELanguageSheet);
+        m_sDonutInterstitialMiddleTextReminder =ZalnoviaCore.Localise( m_sDonutInterstitialMiddleTextReminder, k_sFELanguageSheet);
+        m_sDonutInterstitialBottomTextReminder = ZalnoviaCore.Localise(m_sDonutInterstitialBottomTextReminder, k_sFELanguageSheet);
 
-        m_sSwapText = HutchCore.Localise(m_sSwapText, k_sFELanguageSheet);
-        m_sKeepText = HutchCore.Localise(m_sKeepText, k_sFELanguageSheet);
-        m_sRecommendedCarText = HutchCore.Localise(m_sRecommendedCarText, k_sFELanguageSheet);
-        m_sRecommendedCarSubText = HutchCore.Localise(m_sRecommendedCarSubText, k_sFELanguageSheet);
-        m_sRentalCarText = HutchCore.Localise(m_sRentalCarText, k_sFELanguageSheet);
-        m_sRentalCarSubText = HutchCore.Localise(m_sRentalCarSubText, k_sFELanguageSheet);
+        m_sSwapText = ZalnoviaCore.Localise(m_sSwapText, k_sFELanguageSheet);
+        m_sKeepText = ZalnoviaCore.Localise(m_sKeepText, k_sFELanguageSheet);
+        m_sRecommendedCarText = ZalnoviaCore.Localise(m_sRecommendedCarText, k_sFELanguageSheet);
+        m_sRecommendedCarSubText = ZalnoviaCore.Localise(m_sRecommendedCarSubText, k_sFELanguageSheet);
+        m_sRentalCarText = ZalnoviaCore.Localise(m_sRentalCarText, k_sFELanguageSheet);
+        m_sRentalCarSubText = ZalnoviaCore.Localise(m_sRentalCarSubText, k_sFELanguageSheet);
         
-        m_sReviewTitle = HutchCore.Localise(m_sReviewTitle, k_sFELanguageSheet);
-        m_sReviewMessage = HutchCore.Localise(m_sReviewMessage, k_sFELanguageSheet);
+        m_sReviewTitle = ZalnoviaCore.Localise(m_sReviewTitle, k_sFELanguageSheet);
+        m_sReviewMessage = ZalnoviaCore.Localise(m_sReviewMessage, k_sFELanguageSheet);
 
-        m_sTakeToStoreText = HutchCore.Localise(m_sTakeToStoreText, k_sFELanguageSheet);
+        m_sTakeToStoreText = ZalnoviaCore.Localise(m_sTakeToStoreText, k_sFELanguageSheet);
 
         // Replace optional textures
-        m_donutInterstitial.m_texture = HutchCore.LocaliseAsset(k_sDonutInterstitialTexture) as Texture;
-        m_skipToBonusButton.m_background.m_texture = HutchCore.LocaliseAsset(k_sSkipToBonusTexture) as Texture;
+        m_donutInterstitial.m_texture = ZalnoviaCore.LocaliseAsset(k_sDonutInterstitialTexture) as Texture;
+        m_skipToBonusButton.m_background.m_texture = ZalnoviaCore.LocaliseAsset(k_sSkipToBonusTexture) as Texture;
 
         // The handler is subscribed first and then applied once immediately. This way the current
         // values are used now, and any later A/B data overwrites them when it arrives.
-        HutchAnalytics.Get.ABTestDataReceived += ApplyLatestABTestData;
+        ZalnoviaAnalytics.Get.ABTestDataReceived += ApplyLatestABTestData;
         ApplyLatestABTestData();
 
         // The panel rect must exist before the texts below compute their rects against it as the
         // parent.
         m_rewardInterstitial.ComputeRect();
-        m_rewardInterstitialTopText.m_sText = HutchCore.Localise(m_rewardInterstitialTopText.m_sText, k_sFELanguageSheet);
-        m_rewardInterstitialMiddleText.m_sText = HutchCore.Localise(m_rewardInterstitialMiddleText.m_sText, k_sFELanguageSheet);
-        m_rewardInterstitialBottomText.m_sText = HutchCore.Localise(m_rewardInterstitialBottomText.m_sText, k_sFELanguageSheet);
+        m_rewardInterstitialTopText.m_sText = ZalnoviaCore.Localise(m_rewardInterstitialTopText.m_sText, k_sFELanguageSheet);
+        m_rewardInterstitialMiddleText.m_sText = ZalnoviaCore.Localise(m_rewardInterstitialMiddleText.m_sText, k_sFELanguageSheet);
+        m_rewardInterstitialBottomText.m_sText = ZalnoviaCore.Localise(m_rewardInterstitialBottomText.m_sText, k_sFELanguageSheet);
         m_rewardInterstitialTopText.ComputeRect(m_rewardInterstitial);
         m_rewardInterstitialMiddleText.ComputeRect(m_rewardInterstitial);
         m_rewardInterstitialBottomText.ComputeRect(m_rewardInterstitial);
@@ -493,7 +493,7 @@ public class FrontEnd : MonoBehaviour, IGuiScreenController
 		if (GameManager.Get.FirstTimeFrontEndMode)
 		{
 			GameManager.Get.FirstTimeFrontEndMode = false;
-            HutchAnalytics.DisplayNotifications(HutchAnalytics.EAnalyticsProvider.k_eAll);
+            ZalnoviaAnalytics.DisplayNotifications(ZalnoviaAnalytics.EAnalyticsProvider.k_eAll);
 		}
 		else if (m_returnScreen != null)
 		{
@@ -538,9 +538,9 @@ public class FrontEnd : MonoBehaviour, IGuiScreenController
 	{
         // The handler is removed only if analytics still exists, so that Get is not called on an
         // instance that is gone.
-        if (HutchAnalytics.Exists)
+        if (ZalnoviaAnalytics.Exists)
         {
-            HutchAnalytics.Get.ABTestDataReceived -= ApplyLatestABTestData;
+            ZalnoviaAnalytics.Get.ABTestDataReceived -= ApplyLatestABTestData;
         }
 
 		g_instance = null;
@@ -554,16 +554,16 @@ public class FrontEnd : MonoBehaviour, IGuiScreenController
         {
             if (m_dailyReward[i].m_eType == GameManager.EConsumableType.k_eSuperCop)
             {
-                m_dailyReward[i].m_nQuantity = HutchAnalytics.GetABTestAttributeInt("Daily.SuperCopsRewarded", m_dailyReward[i].m_nQuantity);
+                m_dailyReward[i].m_nQuantity = ZalnoviaAnalytics.GetABTestAttributeInt("Daily.SuperCopsRewarded", m_dailyReward[i].m_nQuantity);
             }
             else if (m_dailyReward[i].m_eType == GameManager.EConsumableType.k_eInstaRam)
             {
-                m_dailyReward[i].m_nQuantity = HutchAnalytics.GetABTestAttributeInt("Daily.InstaRamsRewarded", m_dailyReward[i].m_nQuantity);
+                m_dailyReward[i].m_nQuantity = ZalnoviaAnalytics.GetABTestAttributeInt("Daily.InstaRamsRewarded", m_dailyReward[i].m_nQuantity);
             }
         }
 
-        m_nPlaysBeforeAds = HutchAnalytics.GetABTestAttributeInt("PlaysBeforeAds", m_nPlaysBeforeAds);
-        m_nPlaysBeforeAdsReturn = HutchAnalytics.GetABTestAttributeInt("PlaysBeforeAdsReturn", m_nPlaysBeforeAdsReturn);
+        m_nPlaysBeforeAds = ZalnoviaAnalytics.GetABTestAttributeInt("PlaysBeforeAds", m_nPlaysBeforeAds);
+        m_nPlaysBeforeAdsReturn = ZalnoviaAnalytics.GetABTestAttributeInt("PlaysBeforeAdsReturn", m_nPlaysBeforeAdsReturn);
     }
 
 	private void Update()

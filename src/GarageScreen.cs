@@ -172,17 +172,17 @@ public class GarageScreen : BaseMainMenuScreen
 		// later instance does not feed already-localised text back in as a key.
 		if (!g_bLocalisedGlobals)
 		{
-			g_sUnlock = HutchCore.Localise(g_sUnlock, k_sLanguageSheet);
-			g_sRental = HutchCore.Localise(g_sRental, k_sLanguageSheet);
-			g_sSpeedLabel = HutchCore.Localise(g_sSpeedLabel, k_sLanguageSheet);
-			g_sHealthLabel = HutchCore.Localise(g_sHealthLabel, k_sLanguageSheet);
-			g_sAttackLabel = HutchCore.Localise(g_sAttackLabel, k_sLanguageSheet);
-			g_sUnlockAll = HutchCore.Localise(g_sUnlockAll, k_sLanguageSheet);
+			g_sUnlock = ZalnoviaCore.Localise(g_sUnlock, k_sLanguageSheet);
+			g_sRental = ZalnoviaCore.Localise(g_sRental, k_sLanguageSheet);
+			g_sSpeedLabel = ZalnoviaCore.Localise(g_sSpeedLabel, k_sLanguageSheet);
+			g_sHealthLabel = ZalnoviaCore.Localise(g_sHealthLabel, k_sLanguageSheet);
+			g_sAttackLabel = ZalnoviaCore.Localise(g_sAttackLabel, k_sLanguageSheet);
+			g_sUnlockAll = ZalnoviaCore.Localise(g_sUnlockAll, k_sLanguageSheet);
 			g_bLocalisedGlobals = true;
 		}
 
 		// Instance field, so every instance localises its own serialized key.
-		m_sBoughtText = HutchCore.Localise(m_sBoughtText, k_sLanguageSheet);
+		m_sBoughtText = ZalnoviaCore.Localise(m_sBoughtText, k_sLanguageSheet);
 
 		List<CarDescript> workingVehicleList = new List<CarDescript>(m_carDescriptionList);
 		// Walks backwards so RemoveAt does not shift entries that are not yet checked.
@@ -206,7 +206,7 @@ public class GarageScreen : BaseMainMenuScreen
 		GameManager.Get.SetupVehicleSkinList(m_vehicleSkinList);
 
 		// Connect to ABTest data
-		HutchSingleton<HutchAnalytics>.Get.ABTestDataReceived += ApplyLatestABTestData;
+		ZalnoviaSingleton<ZalnoviaAnalytics>.Get.ABTestDataReceived += ApplyLatestABTestData;
 		// Applies values that arrived before this subscription; the handler then re-runs whenever
 		// new data comes in.
 		ApplyLatestABTestData();
@@ -305,9 +305,9 @@ public class GarageScreen : BaseMainMenuScreen
 	void OnDestroy()
 	{
 		// Skips unsubscribing when the analytics singleton is already gone.
-		if (HutchSingleton<HutchAnalytics>.Exists)
+		if (ZalnoviaSingleton<ZalnoviaAnalytics>.Exists)
 		{
-			HutchSingleton<HutchAnalytics>.Get.ABTestDataReceived -= ApplyLatestABTestData;
+			ZalnoviaSingleton<ZalnoviaAnalytics>.Get.ABTestDataReceived -= ApplyLatestABTestData;
 		}
 	}
 
@@ -323,7 +323,7 @@ public class GarageScreen : BaseMainMenuScreen
 		{
 			string vehicleKeyName = m_carDescriptionList[c].m_sName;
 			// A vehicle named "Cruiser" would read "Cruiser.PointsToUnlock".
-			m_carDescriptionList[c].m_nPointsToUnlock = HutchAnalytics.GetABTestAttributeInt(vehicleKeyName + ".PointsToUnlock", m_carDescriptionList[c].m_nPointsToUnlock);
+			m_carDescriptionList[c].m_nPointsToUnlock = ZalnoviaAnalytics.GetABTestAttributeInt(vehicleKeyName + ".PointsToUnlock", m_carDescriptionList[c].m_nPointsToUnlock);
 			if (GameManager.Get.GetVehicleList() != null)
 			{
 				// Assumes GameManager's list holds the same vehicles in the same order, which

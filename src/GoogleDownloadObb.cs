@@ -124,12 +124,12 @@ public class GoogleDownloadObb : MonoBehaviour
 
 	void Update()
 	{
-		if(Screen.orientation != Input.deviceOrientation)
+		if(Screen.orientation != (ScreenOrientation)Input.deviceOrientation)
 		{
 			// Only landscape device orientations are followed; portrait and flat ones are ignored.
 			if(Input.deviceOrientation == DeviceOrientation.LandscapeLeft || Input.deviceOrientation == DeviceOrientation.LandscapeRight)
 			{
-				Screen.orientation = Input.deviceOrientation;
+				Screen.orientation = (ScreenOrientation)Input.deviceOrientation;
 			}
 		}
 	}

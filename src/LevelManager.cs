@@ -415,25 +415,25 @@ public class LevelManager : MonoBehaviour
         // key.
         if (!g_bLocalisedGlobals)
         {
-            g_sGo = HutchCore.Localise(g_sGo, k_sLanguageSheet);
-            g_sCharging = HutchCore.Localise(g_sCharging, k_sLanguageSheet);
+            g_sGo = ZalnoviaCore.Localise(g_sGo, k_sLanguageSheet);
+            g_sCharging = ZalnoviaCore.Localise(g_sCharging, k_sLanguageSheet);
             g_bLocalisedGlobals = true;
         }
 
-        m_sDeadFailMessage = HutchCore.Localise(m_sDeadFailMessage, k_sLanguageSheet);
-        m_sOutOfBoundsFailMessage = HutchCore.Localise(m_sOutOfBoundsFailMessage, k_sLanguageSheet);
+        m_sDeadFailMessage = ZalnoviaCore.Localise(m_sDeadFailMessage, k_sLanguageSheet);
+        m_sOutOfBoundsFailMessage = ZalnoviaCore.Localise(m_sOutOfBoundsFailMessage, k_sLanguageSheet);
 
-        m_sFelonTDMessage = HutchCore.Localise(m_sFelonTDMessage, k_sLanguageSheet);
-        m_sCopTDMessage = HutchCore.Localise(m_sCopTDMessage, k_sLanguageSheet);
-        m_sFelonKillMessage = HutchCore.Localise(m_sFelonKillMessage, k_sLanguageSheet);
-        m_sCopKillMessage = HutchCore.Localise(m_sCopKillMessage, k_sLanguageSheet);
-        m_sDriftMessage = HutchCore.Localise(m_sDriftMessage, k_sLanguageSheet);
-        m_sDonutPieceMessage = HutchCore.Localise(m_sDonutPieceMessage, k_sLanguageSheet);
-        m_sOutOfBoundsMessage = HutchCore.Localise(m_sOutOfBoundsMessage, k_sLanguageSheet);
-        m_sTimePenaltyMessage = HutchCore.Localise(m_sTimePenaltyMessage, k_sLanguageSheet);
+        m_sFelonTDMessage = ZalnoviaCore.Localise(m_sFelonTDMessage, k_sLanguageSheet);
+        m_sCopTDMessage = ZalnoviaCore.Localise(m_sCopTDMessage, k_sLanguageSheet);
+        m_sFelonKillMessage = ZalnoviaCore.Localise(m_sFelonKillMessage, k_sLanguageSheet);
+        m_sCopKillMessage = ZalnoviaCore.Localise(m_sCopKillMessage, k_sLanguageSheet);
+        m_sDriftMessage = ZalnoviaCore.Localise(m_sDriftMessage, k_sLanguageSheet);
+        m_sDonutPieceMessage = ZalnoviaCore.Localise(m_sDonutPieceMessage, k_sLanguageSheet);
+        m_sOutOfBoundsMessage = ZalnoviaCore.Localise(m_sOutOfBoundsMessage, k_sLanguageSheet);
+        m_sTimePenaltyMessage = ZalnoviaCore.Localise(m_sTimePenaltyMessage, k_sLanguageSheet);
 
-        m_sOneInstraRamLeftMessage = HutchCore.Localise(m_sOneInstraRamLeftMessage, k_sLanguageSheet);
-        m_sOneSuperCopLeftMessage = HutchCore.Localise(m_sOneSuperCopLeftMessage, k_sLanguageSheet);
+        m_sOneInstraRamLeftMessage = ZalnoviaCore.Localise(m_sOneInstraRamLeftMessage, k_sLanguageSheet);
+        m_sOneSuperCopLeftMessage = ZalnoviaCore.Localise(m_sOneSuperCopLeftMessage, k_sLanguageSheet);
 
         GameManager.Get.LoadPlatformAdditive();
 
@@ -672,14 +672,14 @@ public class LevelManager : MonoBehaviour
         // leaving.
         GameManager.Get.ConsumerableAdded += OnConsumableValueChanged;
 
-        HutchAnalytics.ApplyABTestAttributes("Mission" + GameManager.Get.CurrentLevelStaticName, HutchAnalytics.EAnalyticsProvider.k_eAll);
+        ZalnoviaAnalytics.ApplyABTestAttributes("Mission" + GameManager.Get.CurrentLevelStaticName, ZalnoviaAnalytics.EAnalyticsProvider.k_eAll);
         // The super-cop duration can come from an A/B test attribute and falls back to 8 seconds.
-        m_fSuperCopDuration = HutchAnalytics.GetABTestAttributeFloat(k_sSuperCopDurationTag, k_fActiveSuperCopTime, HutchAnalytics.EAnalyticsProvider.k_eAll);
+        m_fSuperCopDuration = ZalnoviaAnalytics.GetABTestAttributeFloat(k_sSuperCopDurationTag, k_fActiveSuperCopTime, ZalnoviaAnalytics.EAnalyticsProvider.k_eAll);
     }
 
     void OnDestroy()
     {
-        HutchCore.HutchStopAirplay();
+        ZalnoviaCore.HutchStopAirplay();
 
         g_instance = null;
     }
@@ -2568,9 +2568,9 @@ public class LevelManager : MonoBehaviour
         m_fSuccessTimer = Time.time + k_fLevelCompleteDelay;
         m_sLevelCompleteMessage = sMessage;
         if (m_carPhysics1)
-            m_carPhysics1.SetControls(0.0f, 0.0f);
+            m_carPhysics1.SetControls(0.0f, 0.0f, false);
         if (m_carPhysics2)
-            m_carPhysics2.SetControls(0.0f, 0.0f);
+            m_carPhysics2.SetControls(0.0f, 0.0f, false);
         m_ingameHUD.ShowBulletinTextID(-1);
     }
 
@@ -2590,9 +2590,9 @@ public class LevelManager : MonoBehaviour
         m_fFailureTimer = Time.time + k_fLevelCompleteDelay;
         m_sLevelCompleteMessage = sMessage;
         if (m_carPhysics1)
-            m_carPhysics1.SetControls(0.0f, 0.0f);
+            m_carPhysics1.SetControls(0.0f, 0.0f, false);
         if (m_carPhysics2)
-            m_carPhysics2.SetControls(0.0f, 0.0f);
+            m_carPhysics2.SetControls(0.0f, 0.0f, false);
 
         m_ingameHUD.ShowBulletinTextID(-1);
     }
@@ -2801,7 +2801,7 @@ public class LevelManager : MonoBehaviour
             // The level is logged one-based. For example, index 0 is logged as "1".
             dict.Add("Level", (GameManager.Get.CurrentLevelIndex + 1).ToString());
             string sAction = k_sSalesPageLaunched + GameManager.ConsumableToString(eConsumableType);
-            HutchAnalytics.Log(sAction, dict);
+            ZalnoviaAnalytics.Log(sAction, dict);
 
             PauseMenu menu = gameObject.GetComponent<PauseMenu>();
             menu.PauseInMenuForSales(eConsumableType);

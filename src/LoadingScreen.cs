@@ -85,8 +85,8 @@ public class LoadingScreen : MonoBehaviour
     {
         // work out font to use
 
-        m_headingFont = HutchCore.LocaliseFont(m_sHeadingFontKey, m_headingFont);
-        m_bodyFont = HutchCore.LocaliseFont(m_sBodyFontKey, m_bodyFont);
+        m_headingFont = ZalnoviaCore.LocaliseFont(m_sHeadingFontKey, m_headingFont);
+        m_bodyFont = ZalnoviaCore.LocaliseFont(m_sBodyFontKey, m_bodyFont);
 
         // Setup GUI elements
 

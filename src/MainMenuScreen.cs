@@ -105,16 +105,16 @@ public class MainMenuScreen : BaseMainMenuScreen
         // Localising an already localised string again would look up the translated text as a key.
         if( !g_bLocalisedGlobals )
         {
-            g_sUnlock = HutchCore.Localise( g_sUnlock, k_sMenuLanguageSheet );
-            g_sDefaultPlayerTitle = HutchCore.Localise( g_sDefaultPlayerTitle, k_sMenuLanguageSheet );
-            g_sTutorialLock = HutchCore.Localise( g_sTutorialLock, k_sMenuLanguageSheet );
-            g_sPreviousLock = HutchCore.Localise( g_sPreviousLock, k_sMenuLanguageSheet );
+            g_sUnlock = ZalnoviaCore.Localise( g_sUnlock, k_sMenuLanguageSheet );
+            g_sDefaultPlayerTitle = ZalnoviaCore.Localise( g_sDefaultPlayerTitle, k_sMenuLanguageSheet );
+            g_sTutorialLock = ZalnoviaCore.Localise( g_sTutorialLock, k_sMenuLanguageSheet );
+            g_sPreviousLock = ZalnoviaCore.Localise( g_sPreviousLock, k_sMenuLanguageSheet );
             
             g_bLocalisedGlobals = true;
         }
 
-        m_teaserItemBackground = HutchCore.LocaliseAsset( g_sTeaserPanelTexture ) as Texture;
-        m_bonusItemBackground = HutchCore.LocaliseAsset (g_sBonusPanelTexture) as Texture;
+        m_teaserItemBackground = ZalnoviaCore.LocaliseAsset( g_sTeaserPanelTexture ) as Texture;
+        m_bonusItemBackground = ZalnoviaCore.LocaliseAsset (g_sBonusPanelTexture) as Texture;
 
         //remove any levels marked unavailable
         System.Collections.Generic.List<GameManager.LevelDef> levelListTemp = new System.Collections.Generic.List<GameManager.LevelDef>(m_levelList);
@@ -127,15 +127,15 @@ public class MainMenuScreen : BaseMainMenuScreen
         }
         m_levelList = levelListTemp.ToArray();
 
-        m_sTargetTimeLabel = HutchCore.Localise(m_sTargetTimeLabel, k_sMenuLanguageSheet);
+        m_sTargetTimeLabel = ZalnoviaCore.Localise(m_sTargetTimeLabel, k_sMenuLanguageSheet);
         
         for( int i = 0; i < m_levelList.Length; i++ )
         {
-            m_levelList[ i ].m_sName = HutchCore.Localise( m_levelList[ i ].m_sName, k_sMissionLanguageSheet );
-            m_levelList[ i ].m_sDescription = HutchCore.Localise( m_levelList[ i ].m_sDescription, k_sMissionLanguageSheet );
-            m_levelList[ i ].m_sHeadline = HutchCore.Localise( m_levelList[ i ].m_sHeadline, k_sMissionLanguageSheet );
-            m_levelList[ i ].m_sLocation = HutchCore.Localise( m_levelList[ i ].m_sLocation, k_sMissionLanguageSheet );
-            m_levelList[ i ].m_sNotificationMessage = HutchCore.Localise( m_levelList[ i ].m_sNotificationMessage, k_sMissionLanguageSheet );
+            m_levelList[ i ].m_sName = ZalnoviaCore.Localise( m_levelList[ i ].m_sName, k_sMissionLanguageSheet );
+            m_levelList[ i ].m_sDescription = ZalnoviaCore.Localise( m_levelList[ i ].m_sDescription, k_sMissionLanguageSheet );
+            m_levelList[ i ].m_sHeadline = ZalnoviaCore.Localise( m_levelList[ i ].m_sHeadline, k_sMissionLanguageSheet );
+            m_levelList[ i ].m_sLocation = ZalnoviaCore.Localise( m_levelList[ i ].m_sLocation, k_sMissionLanguageSheet );
+            m_levelList[ i ].m_sNotificationMessage = ZalnoviaCore.Localise( m_levelList[ i ].m_sNotificationMessage, k_sMissionLanguageSheet );
         }
         
         // Levels are filtered and localised before they are handed to the GameManager, so it only
@@ -144,7 +144,7 @@ public class MainMenuScreen : BaseMainMenuScreen
 
         // A/B values are applied now and again whenever new test data arrives. The handler is
         // removed in OnDestroy.
-        HutchAnalytics.Get.ABTestDataReceived += ApplyLatestABTestData;
+        ZalnoviaAnalytics.Get.ABTestDataReceived += ApplyLatestABTestData;
         ApplyLatestABTestData();
 
         m_bShowSkipButton = true;
@@ -209,7 +209,7 @@ public class MainMenuScreen : BaseMainMenuScreen
             // The item count is the number of levels, plus one for a cached ad and one for the
             // bonus panel. The ad and bonus indices are worked out below.
             m_carousel.m_numItems = GameManager.Get.GetLevelList().Length;
-            m_bInsertAd = HutchAds.Get.IsAdCached();
+            m_bInsertAd = ZalnoviaAds.Get.IsAdCached();
             if( m_bInsertAd )
             {
                 m_carousel.m_numItems++;
@@ -261,9 +261,9 @@ public class MainMenuScreen : BaseMainMenuScreen
     {
         // The check avoids creating or touching the analytics singleton during shutdown if it has
         // already gone.
-        if(HutchAnalytics.Exists)
+        if(ZalnoviaAnalytics.Exists)
         {
-            HutchAnalytics.Get.ABTestDataReceived -= ApplyLatestABTestData;
+            ZalnoviaAnalytics.Get.ABTestDataReceived -= ApplyLatestABTestData;
         }
     }
 
@@ -277,17 +277,17 @@ public class MainMenuScreen : BaseMainMenuScreen
         for(int i = 0; i < m_levelList.Length; ++i)
         {
             string levelABName = "Mission" + GameManager.Get.GetLevelStaticName(i);
-            m_levelList[i].m_nPointsToUnlock = HutchAnalytics.GetABTestAttributeInt(levelABName + ".PointsToUnlock", m_levelList[i].m_nPointsToUnlock);
+            m_levelList[i].m_nPointsToUnlock = ZalnoviaAnalytics.GetABTestAttributeInt(levelABName + ".PointsToUnlock", m_levelList[i].m_nPointsToUnlock);
 
             for(int j = 0; j < m_levelList[i].m_completionRewards.Length; ++j)
             {
-                if(m_levelList[i].m_completionRewards[j].m_eType == GameManager.EConsumableType.k_eSuperCops)
+                if(m_levelList[i].m_completionRewards[j].m_eType == GameManager.EConsumableType.k_eSuperCop)
                 {
-                    m_levelList[i].m_completionRewards[j].m_nQuantity = HutchAnalytics.GetABTestAttributeInt(levelABName + ".SuperCopsRewarded", m_levelList[i].m_completionRewards[j].m_nQuantity);
+                    m_levelList[i].m_completionRewards[j].m_nQuantity = ZalnoviaAnalytics.GetABTestAttributeInt(levelABName + ".SuperCopsRewarded", m_levelList[i].m_completionRewards[j].m_nQuantity);
                 }
                 else if(m_levelList[i].m_completionRewards[j].m_eType == GameManager.EConsumableType.k_eInstaRam)
                 {
-                    m_levelList[i].m_completionRewards[j].m_nQuantity = HutchAnalytics.GetABTestAttributeInt(levelABName + ".InstaRamsRewarded", m_levelList[i].m_completionRewards[j].m_nQuantity);
+                    m_levelList[i].m_completionRewards[j].m_nQuantity = ZalnoviaAnalytics.GetABTestAttributeInt(levelABName + ".InstaRamsRewarded", m_levelList[i].m_completionRewards[j].m_nQuantity);
                 }
             }
         }
@@ -300,7 +300,7 @@ public class MainMenuScreen : BaseMainMenuScreen
         if( !m_bInsertAd && m_nAdIndex == -1 )
         {
             // The ad wasnt cached last time we suped, lets see if its cached this time
-            if( HutchAds.Get.IsAdCached() )
+            if( ZalnoviaAds.Get.IsAdCached() )
             {
                 m_bInsertAd = true;
                 // No longer put the ad panel in front of a specific set of missions level since there's now potentially
@@ -450,7 +450,7 @@ public class MainMenuScreen : BaseMainMenuScreen
                             {
                                 if( m_bInsertAd )
                                 {
-                                    HutchAds.Get.ShowAd();
+                                    ZalnoviaAds.Get.ShowAd();
                                 }
                             }
                             else

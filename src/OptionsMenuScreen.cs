@@ -96,22 +96,22 @@ using UnityEngine;
 			// look up the already translated text as a key.
 			if (!g_bLocalisedGlobals)
 			{
-				g_sCreditsTitle = HutchCore.Localise(g_sCreditsTitle, k_sLanguageSheet);
-				g_sSpecialThanksTitle = HutchCore.Localise(g_sSpecialThanksTitle, k_sLanguageSheet);
-				g_sAboutTitle = HutchCore.Localise(g_sAboutTitle, k_sLanguageSheet);
-				g_sResetTitle = HutchCore.Localise(g_sResetTitle, k_sLanguageSheet);
-				g_sResetMsg = HutchCore.Localise(g_sResetMsg, k_sLanguageSheet);
+				g_sCreditsTitle = ZalnoviaCore.Localise(g_sCreditsTitle, k_sLanguageSheet);
+				g_sSpecialThanksTitle = ZalnoviaCore.Localise(g_sSpecialThanksTitle, k_sLanguageSheet);
+				g_sAboutTitle = ZalnoviaCore.Localise(g_sAboutTitle, k_sLanguageSheet);
+				g_sResetTitle = ZalnoviaCore.Localise(g_sResetTitle, k_sLanguageSheet);
+				g_sResetMsg = ZalnoviaCore.Localise(g_sResetMsg, k_sLanguageSheet);
 
 				g_bLocalisedGlobals = true;
 			}
 			// These labels are instance fields, so unlike the static titles they are localised for
 			// each instance.
-			m_sResetLabel = HutchCore.Localise(m_sResetLabel, k_sLanguageSheet);
-			m_sRestoreLabel = HutchCore.Localise(m_sRestoreLabel, k_sLanguageSheet);
+			m_sResetLabel = ZalnoviaCore.Localise(m_sResetLabel, k_sLanguageSheet);
+			m_sRestoreLabel = ZalnoviaCore.Localise(m_sRestoreLabel, k_sLanguageSheet);
 
 			// Runs on every Awake, so each new instance appends the bundle version to the first
 			// about line again; the array must hold at least one entry or this throws.
-			m_about[0] = m_about[0] + HutchCore.GetBundleVersion();
+			m_about[0] = m_about[0] + ZalnoviaCore.GetBundleVersion();
 			Debug.Log(m_about[0]);
 		}
 		

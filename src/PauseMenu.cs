@@ -246,61 +246,61 @@ public class PauseMenu : MonoBehaviour
 		// localised.
 		if (!g_bLocalisedGlobals)
 		{
-			g_sMainMenuTitle = HutchCore.Localise( g_sMainMenuTitle, k_sLanguageSheet );
-			g_sTip = HutchCore.Localise( g_sTip, k_sLanguageSheet );
-			g_sSuperCopC = HutchCore.Localise( g_sSuperCopC, k_sLanguageSheet );
-			g_sSuperCopD = HutchCore.Localise( g_sSuperCopD, k_sLanguageSheet );
-			g_sWatchVideoA = HutchCore.Localise( g_sWatchVideoA, k_sLanguageSheet );
-			g_sWatchVideoB = HutchCore.Localise( g_sWatchVideoB, k_sLanguageSheet );
-			g_sScoreTimeLabel = HutchCore.Localise( g_sScoreTimeLabel, k_sLanguageSheet );
-			g_sScoreRacePosLabel = HutchCore.Localise( g_sScoreRacePosLabel, k_sLanguageSheet );
-			g_sScoreHealthLabel = HutchCore.Localise( g_sScoreHealthLabel, k_sLanguageSheet );
-			g_sScoreCopKillsLabel = HutchCore.Localise( g_sScoreCopKillsLabel, k_sLanguageSheet );
-			g_sScoreFinalLabel = HutchCore.Localise( g_sScoreFinalLabel, k_sLanguageSheet );
-			g_sRewardsHeader = HutchCore.Localise( g_sRewardsHeader, k_sLanguageSheet );
-			g_sRewardRankLabel = HutchCore.Localise( g_sRewardRankLabel, k_sLanguageSheet );
-			g_sRewardLevelLabel = HutchCore.Localise( g_sRewardLevelLabel, k_sLanguageSheet );
-			g_sRewardBonusLevelLabel = HutchCore.Localise( g_sRewardBonusLevelLabel, k_sLanguageSheet );
-			g_sRewardVehicleLabel = HutchCore.Localise( g_sRewardVehicleLabel, k_sLanguageSheet );
-			g_sRewardDonutLabel = HutchCore.Localise( g_sRewardDonutLabel, k_sLanguageSheet );
-			g_sSpecialHeader = HutchCore.Localise( g_sSpecialHeader, k_sLanguageSheet );
-			g_sSpecialGameCompleteMsg = HutchCore.Localise( g_sSpecialGameCompleteMsg, k_sLanguageSheet );
-			g_sSpecialGameCompleteMsg2 = HutchCore.Localise( g_sSpecialGameCompleteMsg2, k_sLanguageSheet );
-			g_sSpecialAllStarsMsg = HutchCore.Localise( g_sSpecialAllStarsMsg, k_sLanguageSheet );
-			g_sLoadingMsg = HutchCore.Localise( g_sLoadingMsg, k_sLanguageSheet );
-			g_sBuyMoreMsg = HutchCore.Localise( g_sBuyMoreMsg, k_sLanguageSheet );
-			g_sNavRestartLabel = HutchCore.Localise( g_sNavRestartLabel, k_sLanguageSheet );
-			g_sNavContinueLabel = HutchCore.Localise( g_sNavContinueLabel, k_sLanguageSheet );
-			g_sNavResumeLabel = HutchCore.Localise( g_sNavResumeLabel, k_sLanguageSheet );
-			g_sNavQuitLabel = HutchCore.Localise( g_sNavQuitLabel, k_sLanguageSheet );
-			g_sNavBackLabel = HutchCore.Localise( g_sNavBackLabel, k_sLanguageSheet );
-			g_sNavStoreLabel = HutchCore.Localise( g_sNavStoreLabel, k_sLanguageSheet );
+			g_sMainMenuTitle = ZalnoviaCore.Localise( g_sMainMenuTitle, k_sLanguageSheet );
+			g_sTip = ZalnoviaCore.Localise( g_sTip, k_sLanguageSheet );
+			g_sSuperCopC = ZalnoviaCore.Localise( g_sSuperCopC, k_sLanguageSheet );
+			g_sSuperCopD = ZalnoviaCore.Localise( g_sSuperCopD, k_sLanguageSheet );
+			g_sWatchVideoA = ZalnoviaCore.Localise( g_sWatchVideoA, k_sLanguageSheet );
+			g_sWatchVideoB = ZalnoviaCore.Localise( g_sWatchVideoB, k_sLanguageSheet );
+			g_sScoreTimeLabel = ZalnoviaCore.Localise( g_sScoreTimeLabel, k_sLanguageSheet );
+			g_sScoreRacePosLabel = ZalnoviaCore.Localise( g_sScoreRacePosLabel, k_sLanguageSheet );
+			g_sScoreHealthLabel = ZalnoviaCore.Localise( g_sScoreHealthLabel, k_sLanguageSheet );
+			g_sScoreCopKillsLabel = ZalnoviaCore.Localise( g_sScoreCopKillsLabel, k_sLanguageSheet );
+			g_sScoreFinalLabel = ZalnoviaCore.Localise( g_sScoreFinalLabel, k_sLanguageSheet );
+			g_sRewardsHeader = ZalnoviaCore.Localise( g_sRewardsHeader, k_sLanguageSheet );
+			g_sRewardRankLabel = ZalnoviaCore.Localise( g_sRewardRankLabel, k_sLanguageSheet );
+			g_sRewardLevelLabel = ZalnoviaCore.Localise( g_sRewardLevelLabel, k_sLanguageSheet );
+			g_sRewardBonusLevelLabel = ZalnoviaCore.Localise( g_sRewardBonusLevelLabel, k_sLanguageSheet );
+			g_sRewardVehicleLabel = ZalnoviaCore.Localise( g_sRewardVehicleLabel, k_sLanguageSheet );
+			g_sRewardDonutLabel = ZalnoviaCore.Localise( g_sRewardDonutLabel, k_sLanguageSheet );
+			g_sSpecialHeader = ZalnoviaCore.Localise( g_sSpecialHeader, k_sLanguageSheet );
+			g_sSpecialGameCompleteMsg = ZalnoviaCore.Localise( g_sSpecialGameCompleteMsg, k_sLanguageSheet );
+			g_sSpecialGameCompleteMsg2 = ZalnoviaCore.Localise( g_sSpecialGameCompleteMsg2, k_sLanguageSheet );
+			g_sSpecialAllStarsMsg = ZalnoviaCore.Localise( g_sSpecialAllStarsMsg, k_sLanguageSheet );
+			g_sLoadingMsg = ZalnoviaCore.Localise( g_sLoadingMsg, k_sLanguageSheet );
+			g_sBuyMoreMsg = ZalnoviaCore.Localise( g_sBuyMoreMsg, k_sLanguageSheet );
+			g_sNavRestartLabel = ZalnoviaCore.Localise( g_sNavRestartLabel, k_sLanguageSheet );
+			g_sNavContinueLabel = ZalnoviaCore.Localise( g_sNavContinueLabel, k_sLanguageSheet );
+			g_sNavResumeLabel = ZalnoviaCore.Localise( g_sNavResumeLabel, k_sLanguageSheet );
+			g_sNavQuitLabel = ZalnoviaCore.Localise( g_sNavQuitLabel, k_sLanguageSheet );
+			g_sNavBackLabel = ZalnoviaCore.Localise( g_sNavBackLabel, k_sLanguageSheet );
+			g_sNavStoreLabel = ZalnoviaCore.Localise( g_sNavStoreLabel, k_sLanguageSheet );
 
 			g_bLocalisedGlobals = true;
 		}
 
 		// Instance fields are localised on every Awake, since each instance holds its own copy.
-		m_sScoreFelonKillsLabel = HutchCore.Localise( m_sScoreFelonKillsLabel, k_sLanguageSheet );
+		m_sScoreFelonKillsLabel = ZalnoviaCore.Localise( m_sScoreFelonKillsLabel, k_sLanguageSheet );
 		
-		m_buyConsumableText.m_sText = HutchCore.Localise( m_buyConsumableText.m_sText, k_sLanguageSheet );
-		m_packConsumableText.m_sText = HutchCore.Localise( m_packConsumableText.m_sText, k_sLanguageSheet );
-		m_cancelConsumableText.m_sText = HutchCore.Localise( m_cancelConsumableText.m_sText, k_sLanguageSheet );
+		m_buyConsumableText.m_sText = ZalnoviaCore.Localise( m_buyConsumableText.m_sText, k_sLanguageSheet );
+		m_packConsumableText.m_sText = ZalnoviaCore.Localise( m_packConsumableText.m_sText, k_sLanguageSheet );
+		m_cancelConsumableText.m_sText = ZalnoviaCore.Localise( m_cancelConsumableText.m_sText, k_sLanguageSheet );
 		
 		// Platform power index 0 loads the standard sales textures. Any other index loads the "2x"
 		// variants.
 		if( GameManager.Get.PlatformPowerIndex == 0 )
 		{
-			m_superCopConsumable.m_texture = HutchCore.LocaliseAsset (g_sSuperCopSalesTexture) as Texture;
-			m_instaRamConsumable.m_texture = HutchCore.LocaliseAsset (g_sInstaRamSalesTexture) as Texture;
+			m_superCopConsumable.m_texture = ZalnoviaCore.LocaliseAsset (g_sSuperCopSalesTexture) as Texture;
+			m_instaRamConsumable.m_texture = ZalnoviaCore.LocaliseAsset (g_sInstaRamSalesTexture) as Texture;
 		}
 		else
 		{
-			m_superCopConsumable.m_texture = HutchCore.LocaliseAsset (g_sSuperCopSalesTexture + "2x") as Texture;
-			m_instaRamConsumable.m_texture = HutchCore.LocaliseAsset (g_sInstaRamSalesTexture + "2x") as Texture;
+			m_superCopConsumable.m_texture = ZalnoviaCore.LocaliseAsset (g_sSuperCopSalesTexture + "2x") as Texture;
+			m_instaRamConsumable.m_texture = ZalnoviaCore.LocaliseAsset (g_sInstaRamSalesTexture + "2x") as Texture;
 		}
 
-		m_scoreTimeRecordAchievedIcon.m_texture = HutchCore.LocaliseAsset (g_sScoreTimeRecordTexture) as Texture;
-		m_scoreTimeRecordAchievedRaceIcon.m_texture = HutchCore.LocaliseAsset (g_sScoreTimeRecordTexture) as Texture;
+		m_scoreTimeRecordAchievedIcon.m_texture = ZalnoviaCore.LocaliseAsset (g_sScoreTimeRecordTexture) as Texture;
+		m_scoreTimeRecordAchievedRaceIcon.m_texture = ZalnoviaCore.LocaliseAsset (g_sScoreTimeRecordTexture) as Texture;
 		
 		// Disabled so OnGUI does not run until one of the pause methods picks a page.
 		enabled = false;
@@ -349,13 +349,13 @@ public class PauseMenu : MonoBehaviour
 		m_frustrationPanelBackground.ComputeRect( null, Screen.height * k_fPageHeight );
 		m_frustrationPanelBackground.m_pixelRect.x = (Screen.width - m_frustrationPanelBackground.m_pixelRect.width) * 0.5f;
 
-		m_frustrationPanelTitle.m_sText = HutchCore.Localise(m_frustrationPanelTitle.m_sText, k_sLanguageSheet);
+		m_frustrationPanelTitle.m_sText = ZalnoviaCore.Localise(m_frustrationPanelTitle.m_sText, k_sLanguageSheet);
 		m_frustrationPanelTitle.ComputeRect( m_frustrationPanelBackground.m_pixelRect );
 		m_frustrationPanelButton.ComputeRect( m_frustrationPanelBackground.m_pixelRect );
-		m_frustrationPanelPack.m_sText = HutchCore.Localise(m_frustrationPanelPack.m_sText, k_sLanguageSheet);
+		m_frustrationPanelPack.m_sText = ZalnoviaCore.Localise(m_frustrationPanelPack.m_sText, k_sLanguageSheet);
 		m_sPackText = m_frustrationPanelPack.m_sText;
 		m_frustrationPanelPack.ComputeRect( m_frustrationPanelButton.m_pixelRect );
-		m_frustrationPanelBuy.m_sText = HutchCore.Localise(m_frustrationPanelBuy.m_sText, k_sLanguageSheet);
+		m_frustrationPanelBuy.m_sText = ZalnoviaCore.Localise(m_frustrationPanelBuy.m_sText, k_sLanguageSheet);
 		m_frustrationPanelBuy.ComputeRect( m_frustrationPanelButton.m_pixelRect );
 		m_frustrationPanelCost.ComputeRect( m_frustrationPanelButton.m_pixelRect );
 		if( m_frustrationPanels != null )
@@ -363,7 +363,7 @@ public class PauseMenu : MonoBehaviour
 			foreach( FrustrationPanel panel in m_frustrationPanels )
 			{
 				panel.m_frustrationPanelIcon.ComputeRect( m_frustrationPanelBackground.m_pixelRect );
-				panel.m_frustrationPanelText.m_sText = HutchCore.Localise(panel.m_frustrationPanelText.m_sText, k_sLanguageSheet);
+				panel.m_frustrationPanelText.m_sText = ZalnoviaCore.Localise(panel.m_frustrationPanelText.m_sText, k_sLanguageSheet);
 				panel.m_frustrationPanelText.ComputeRect( m_frustrationPanelBackground.m_pixelRect );
 				// Price and quantity are looked up with the configured id before it is
 				// lower-cased. From then on the stored id is lower case, as are the in-game pack
@@ -378,10 +378,10 @@ public class PauseMenu : MonoBehaviour
 		m_random = new System.Random( (int)System.DateTime.Now.Ticks );
 
 		// Handle purchases that might complete after this closes
-		HutchSingleton<HutchStore>.Get.PurchaseComplete += PurchaseComplete;
+		ZalnoviaSingleton<ZalnoviaStore>.Get.PurchaseComplete += PurchaseComplete;
 		// Failure and cancel share one handler. Both just re-enable the frustration buy button.
-		HutchSingleton<HutchStore>.Get.PurchaseHasFailed += PurchaseFailedCancelled;
-		HutchSingleton<HutchStore>.Get.PurchaseIsCancelled += PurchaseFailedCancelled;
+		ZalnoviaSingleton<ZalnoviaStore>.Get.PurchaseHasFailed += PurchaseFailedCancelled;
+		ZalnoviaSingleton<ZalnoviaStore>.Get.PurchaseIsCancelled += PurchaseFailedCancelled;
 	}
 	
 	void OnGUI()
@@ -1599,7 +1599,7 @@ public class PauseMenu : MonoBehaviour
 			
 			top += k_fFailSpacerY;
 
-			HutchAds hutchads = HutchSingleton<HutchAds>.Get;
+			ZalnoviaAds hutchads = ZalnoviaSingleton<ZalnoviaAds>.Get;
 			// The video offer replaces the tip and buy buttons whenever an incentive video is
 			// available.
 			if( m_WatchVideoButton != null && hutchads && hutchads.IsVideoIncentiveAvailable() )
@@ -1706,7 +1706,7 @@ public class PauseMenu : MonoBehaviour
 		if(!m_bFrustrationAnalyticsLogged)
 		{
 			m_bFrustrationAnalyticsLogged = true;
-			HutchAnalytics.Log( "AttributeProductShown", HutchAnalytics.EAnalyticsProvider.k_eAll );
+			ZalnoviaAnalytics.Log( "AttributeProductShown", ZalnoviaAnalytics.EAnalyticsProvider.k_eAll );
 		}
 	
 		// The panel is chosen once and held until a nav button resets the index to -1. Otherwise
@@ -1752,7 +1752,7 @@ public class PauseMenu : MonoBehaviour
 			{
 				GameManager.Get.StartPurchaseStoreProduct(m_frustrationPanels[m_nFrustrationPanelIndex].m_sStoreItem);
 				GameManager.Get.FrustrationPanelAccepted();
-				HutchAnalytics.Log( "AttributeProductPressed", HutchAnalytics.EAnalyticsProvider.k_eAll );
+				ZalnoviaAnalytics.Log( "AttributeProductPressed", ZalnoviaAnalytics.EAnalyticsProvider.k_eAll );
 				m_bMakingPurchase = true;
 			}
 		}

@@ -160,7 +160,7 @@ public class RoadAISection : MonoBehaviour
 			if(m_bOneWay)
 			{
 				fOutLaneFactor *= 0.5f;
-				if(TrafficManager.Get.m_eDriveSide == TrafficManager.EDriveSide.k_eRight)
+				if(TrafficManager.Get.m_eDriveSide == TrafficManager.EDriveSide.k_eRightHandDrive)
 				{
 					fOutLaneFactor += 0.5f;
 				}
@@ -188,7 +188,7 @@ public class RoadAISection : MonoBehaviour
 				return -1;
 			}
 
-			if(TrafficManager.Get.m_eDriveSide == TrafficManager.EDriveSide.k_eRight)
+			if(TrafficManager.Get.m_eDriveSide == TrafficManager.EDriveSide.k_eRightHandDrive)
 			{
 				fLaneFactor -= 0.5f;
 			}
@@ -465,7 +465,7 @@ public class RoadAISection : MonoBehaviour
 		// 95 at spacing 20 gives 4 cars.
 		float fDiameter = Mathf.Max(100.0f / (float)nTrafficDensity, k_fMinCarSpacing);
 		int nQuantity = (int)((float)m_fRoadLength / fDiameter);
-		float fDriveDir = Manager.m_eDriveSide == TrafficManager.EDriveSide.k_eRight ? 1.0f : -1.0f;
+		float fDriveDir = Manager.m_eDriveSide == TrafficManager.EDriveSide.k_eRightHandDrive ? 1.0f : -1.0f;
 		Vector3 vStartPos;
 		GetEndVector(true, out vStartPos);
 		vStartPos += transform.position;
@@ -520,7 +520,7 @@ public class RoadAISection : MonoBehaviour
 			float fPos = m_fRoadLength;
 			// Cars queue from the positive end, filling one row across the half of the lanes that
 			// faces forward, then move back one spacing.
-			int nHalfLanes = m_bOneWay ? 0 : Manager.m_eDriveSide == TrafficManager.EDriveSide.k_eRight ? m_nNumLanes / 2 : 0;
+			int nHalfLanes = m_bOneWay ? 0 : Manager.m_eDriveSide == TrafficManager.EDriveSide.k_eRightHandDrive ? m_nNumLanes / 2 : 0;
 			int nHalfCount = m_bOneWay ? m_nNumLanes : m_nNumLanes / 2;
 			int nHalfPos = 0;
 			for(int i = 0; i < nQuantity; i++)
@@ -546,7 +546,7 @@ public class RoadAISection : MonoBehaviour
 			}
 
 			float fPos = 0.0f;
-			int nHalfLanes = Manager.m_eDriveSide == TrafficManager.EDriveSide.k_eRight ? 0 : m_nNumLanes / 2;
+			int nHalfLanes = Manager.m_eDriveSide == TrafficManager.EDriveSide.k_eRightHandDrive ? 0 : m_nNumLanes / 2;
 			int nHalfCount = m_nNumLanes / 2;
 			int nHalfPos = 0;
 			for(int i = 0; i < nQuantity; i++)

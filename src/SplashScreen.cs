@@ -389,7 +389,7 @@ public class SplashScreen : GuiScreen
 					if (guiManager.GUIHoldableButton(m_zalnoviaIcon.m_pixelRect, Vector2.zero, m_zalnoviaIcon.m_pixelRect, m_zalnoviaIcon.m_texture, true, out rRect, false) == true)
 					{
 						// Open the Zalnovia web page
-						Web.ShowWebPage(frontEnd.m_sZalnoviaURL);
+						Web.ShowWebPage(frontEnd.m_sHutchURL);
 					}
 				}
 				

@@ -94,22 +94,22 @@ public class StoreScreen : BaseMainMenuScreen
         // second StoreScreen would try to localise the already-localised text.
         if (!g_bLocalisedGlobals)
         {
-            g_sStoreUnavailableDialog = HutchCore.Localise(g_sStoreUnavailableDialog, k_sMenuLanguageSheet);
+            g_sStoreUnavailableDialog = ZalnoviaCore.Localise(g_sStoreUnavailableDialog, k_sMenuLanguageSheet);
             g_bLocalisedGlobals = true;
         }
                
         for (int i = 0; i < m_storeGroupDescriptionList.Length; ++i )
         {
-            m_storeGroupDescriptionList[i].m_description.m_sText = HutchCore.Localise(m_storeGroupDescriptionList[i].m_description.m_sText, k_sStoreLanguageSheet);
+            m_storeGroupDescriptionList[i].m_description.m_sText = ZalnoviaCore.Localise(m_storeGroupDescriptionList[i].m_description.m_sText, k_sStoreLanguageSheet);
             for (int j = 0; j < m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList.Length; ++j)
             {
-                m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sProductText = HutchCore.Localise(m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sProductText, k_sStoreLanguageSheet);
-                m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sBuyText = HutchCore.Localise(m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sBuyText, k_sStoreLanguageSheet);
-                m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sBoughtText = HutchCore.Localise(m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sBoughtText, k_sStoreLanguageSheet);
+                m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sProductText = ZalnoviaCore.Localise(m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sProductText, k_sStoreLanguageSheet);
+                m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sBuyText = ZalnoviaCore.Localise(m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sBuyText, k_sStoreLanguageSheet);
+                m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sBoughtText = ZalnoviaCore.Localise(m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sBoughtText, k_sStoreLanguageSheet);
             }
             if (m_storeGroupDescriptionList[i].m_storeIcon == null)
             {
-                m_storeGroupDescriptionList[i].m_storeIcon = HutchCore.LocaliseAsset(m_storeGroupDescriptionList[i].m_sStoreIconLocalisedName) as Texture;
+                m_storeGroupDescriptionList[i].m_storeIcon = ZalnoviaCore.LocaliseAsset(m_storeGroupDescriptionList[i].m_sStoreIconLocalisedName) as Texture;
             }
             foreach (PurchaseStoreItemDescript descript in m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList)
             {
@@ -124,7 +124,7 @@ public class StoreScreen : BaseMainMenuScreen
 		// holds the inspector value, because the A/B override is applied only later in
 		// CheckStoreProductAvailabilty.
 		AddStoreProducts();
-        HutchAds.UpdateVideoDetails += CheckIncentiveVideoDetails;
+        ZalnoviaAds.UpdateVideoDetails += CheckIncentiveVideoDetails;
 	}
 	
 	void Start()
@@ -217,7 +217,7 @@ public class StoreScreen : BaseMainMenuScreen
                 {
                     bool bReplenishable = desc.m_eProductType == StoreScreen.EProductType.Replenishable;
 
-                    HutchSingleton<HutchStore>.Get.AddProduct(descr.m_sStoreId, descr.m_nQuantity, bReplenishable);
+                    ZalnoviaSingleton<ZalnoviaStore>.Get.AddProduct(descr.m_sStoreId, descr.m_nQuantity, bReplenishable);
                 }
             }
         }
@@ -483,7 +483,7 @@ public class StoreScreen : BaseMainMenuScreen
                     }
                     else if (itemDescriptor.m_transactionType == StoreTransactionType.k_eVideo)
                     {
-                        HutchSingleton<HutchAds>.Get.ShowVideoIncentive();
+                        ZalnoviaSingleton<ZalnoviaAds>.Get.ShowVideoIncentive();
                     }
                 }
 
@@ -591,7 +591,7 @@ public class StoreScreen : BaseMainMenuScreen
             // The current flag is the default. Since the flag is overwritten here, a later call
             // without an A/B value keeps the last result.
             int nDefaultValue = m_storeGroupDescriptionList[i].m_bClearedForSale ? 1 : 0;
-            int nFinalValue = HutchAnalytics.GetABTestAttributeInt(m_storeGroupDescriptionList[i].m_sName + ".ClearedForSale", nDefaultValue, HutchAnalytics.EAnalyticsProvider.k_eAll);
+            int nFinalValue = ZalnoviaAnalytics.GetABTestAttributeInt(m_storeGroupDescriptionList[i].m_sName + ".ClearedForSale", nDefaultValue, ZalnoviaAnalytics.EAnalyticsProvider.k_eAll);
             m_storeGroupDescriptionList[i].m_bClearedForSale = (nFinalValue == 0) ? false : true;
         }
         int nVisibleCount = 0;
@@ -628,11 +628,11 @@ public class StoreScreen : BaseMainMenuScreen
     
     void CheckIncentiveVideoDetails()
     {
-        m_bIncentiveVideoAvailable = HutchSingleton<HutchAds>.Get.IsVideoIncentiveAvailable();
+        m_bIncentiveVideoAvailable = ZalnoviaSingleton<ZalnoviaAds>.Get.IsVideoIncentiveAvailable();
         if (m_bIncentiveVideoAvailable)
         {
-            m_sIncentiveVideoName = HutchSingleton<HutchAds>.Get.VideoIncentiveName();
-            m_sIncentiveVideoAmount = HutchSingleton<HutchAds>.Get.VideoIncentiveAmount().ToString();
+            m_sIncentiveVideoName = ZalnoviaSingleton<ZalnoviaAds>.Get.VideoIncentiveName();
+            m_sIncentiveVideoAmount = ZalnoviaSingleton<ZalnoviaAds>.Get.VideoIncentiveAmount().ToString();
         }
         else
         {

@@ -130,8 +130,8 @@ public class TouchRamControl : MonoBehaviour
         // side goes to the meter's own select rect.
         m_bRightSideOfScreenActive = false;
 
-        int nBlobX = (int)UIRelative.xPercentFrom(UIxAnchor.RIGHT, k_fBlobHintXPos);
-        int nBlobY = (int)UIRelative.yPercentFrom(UIyAnchor.TOP, k_fBlobHintYPos);
+        int nBlobX = (int)UIRelative.xPercentFrom(UIxAnchor.kRight, k_fBlobHintXPos);
+        int nBlobY = (int)UIRelative.yPercentFrom(UIyAnchor.kTop, k_fBlobHintYPos);
         m_hintBlob = UI.firstToolkit.addSprite(k_sHintBlobImg, nBlobX, nBlobY, m_ingameHUD.GlobalHUDScale * 1, 26, false);
         m_hintBlob.color = m_hintBlobRamColor;
         m_hintBlob.hidden = true;
@@ -141,8 +141,8 @@ public class TouchRamControl : MonoBehaviour
 
         // The meter starts anchored to the right edge; SwitchSides below mirrors it when
         // left-handed controls are set.
-        int nHud10BarX = (int)UIRelative.xPercentFrom(UIxAnchor.RIGHT, k_fRamBorderXPos * m_ingameHUD.HUDAspectXCorrectionScale, titanBG.frame.width * m_ingameHUD.GlobalHUDScale);
-        int nHud10BarY = (int)UIRelative.yPercentFrom(UIyAnchor.TOP, k_fRamBorder2PYPos);
+        int nHud10BarX = (int)UIRelative.xPercentFrom(UIxAnchor.kRight, k_fRamBorderXPos * m_ingameHUD.HUDAspectXCorrectionScale, titanBG.frame.width * m_ingameHUD.GlobalHUDScale);
+        int nHud10BarY = (int)UIRelative.yPercentFrom(UIyAnchor.kTop, k_fRamBorder2PYPos);
 
         int nHud10BarBarX = (int)(k_fRamBarXPos * (titanBG.frame.width * m_ingameHUD.GlobalHUDScale));
         int nHud10BarBarY = (int)(k_fRamBarYPos * (titanBG.frame.height * m_ingameHUD.GlobalHUDScale));
@@ -404,7 +404,7 @@ public class TouchRamControl : MonoBehaviour
             if (m_carSound != null)
                 m_carSound.Ram();
             if (m_carVFX != null)
-                m_carVFX.Ram();
+                m_carVFX.Ram(false);
 
             m_fCoolDownTimer = Time.time + m_fCoolDownTime;
 

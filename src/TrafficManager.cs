@@ -55,7 +55,10 @@ public class TrafficManager : MonoBehaviour
 		k_ePositiveQueue,
 		
 		// Negative Wait Queue: As in Positive Wait Queue, but queue in negative (backwards) direction
-		k_eNegativeQueue
+		k_eNegativeQueue,
+
+		// None: a road section with this style uses the manager's style
+		k_eNone
 	};
 	
 	static private TrafficManager g_instance = null;

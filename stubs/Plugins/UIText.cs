@@ -1,0 +1,123 @@
+// Stand-in for the UI sprite toolkit plug-in: bitmap-font text and its instances. Plain, not the plug-in's code.
+using System;
+using System.Collections;
+using UnityEngine;
+
+// The font art is not here: every font measures a fixed placeholder glyph (doubled at the HD size) times the scale.
+public class UIText
+{
+	private const float k_fGlyphWidth = 16f;
+	private const float k_fGlyphHeight = 32f;
+
+	public UIText(UIToolkit toolkit, string sFontName, string sTextureName, bool bFontNameAlreadyHD = false)
+	{
+	}
+
+	// Width of the longest line, height of all lines.
+	public Vector2 sizeForText(string sText, float fScale)
+	{
+		int nColumns = 0;
+		int nColumn = 0;
+		int nLines = 1;
+		foreach (char c in sText)
+		{
+			if (c == '\n')
+			{
+				nLines++;
+				nColumn = 0;
+			}
+			else
+			{
+				nColumns = Mathf.Max(nColumns, ++nColumn);
+			}
+		}
+		float fGlyphScale = fScale * UI.instance.ArtScale;
+		return new Vector2(nColumns * k_fGlyphWidth * fGlyphScale, nLines * k_fGlyphHeight * fGlyphScale);
+	}
+
+	// (fX, fY): the top-left corner, y down from the top edge. White unless a colour is given.
+	public UITextInstance addTextInstance(string sText, float fX, float fY, float fScale, int nDepth = 0, Color? color = null)
+	{
+		return new UITextInstance(this, sText, fX, fY, fScale, nDepth, color ?? Color.white);
+	}
+
+	// An instance holds its own values and nothing is drawn, so there is nothing to rebuild.
+	public void updateText(ref UITextInstance instance)
+	{
+	}
+
+	public void updateColorForTextInstance(ref UITextInstance instance)
+	{
+	}
+}
+
+public class UITextInstance
+{
+	private readonly UIText m_font;
+	private float m_fDepth;
+	private Color m_color;
+	private bool m_bHidden;
+
+	internal UITextInstance(UIText font, string sText, float fX, float fY, float fScale, int nDepth, Color color)
+	{
+		m_font = font;
+		text = sText;
+		xPos = fX;
+		yPos = fY;
+		scale = fScale;
+		m_fDepth = nDepth;
+		m_color = color;
+	}
+
+	public string text { get; set; }
+	public float xPos { get; set; }
+	// Down from the top edge.
+	public float yPos { get; set; }
+	public float scale { get; set; }
+
+	// In the toolkit's position convention: (xPos, -yPos, depth).
+	public Vector3 getPosition()
+	{
+		return new Vector3(xPos, -yPos, m_fDepth);
+	}
+
+	// Places the instance at a position in the toolkit's convention (as getPosition answers).
+	public void resetPositionBy(Vector3 vPosition)
+	{
+		xPos = vPosition.x;
+		yPos = -vPosition.y;
+		m_fDepth = vPosition.z;
+	}
+
+	public Vector2 getSize()
+	{
+		return m_font.sizeForText(text, scale);
+	}
+
+	public void showText()
+	{
+		m_bHidden = false;
+	}
+
+	public void hideText()
+	{
+		m_bHidden = true;
+	}
+
+	public void setColorForAllLetters(Color color)
+	{
+		m_color = color;
+	}
+
+	// A coroutine (the caller starts it): moves the instance by vBy over fDuration seconds, eased.
+	public IEnumerator positionBy(float fDuration, Vector3 vBy, Func<float, float> ease)
+	{
+		Vector3 vFrom = getPosition();
+		for (float fElapsed = 0f; fElapsed < fDuration; fElapsed += Time.deltaTime)
+		{
+			resetPositionBy(vFrom + vBy * ease(fElapsed / fDuration));
+			yield return null;
+		}
+		resetPositionBy(vFrom + vBy * ease(1f));
+	}
+}

@@ -1,0 +1,28 @@
+// Stand-in for the game engine (UnityEngine): 4D vector (matrix columns, shader values). Plain, not the engine's code.
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Vector4
+	{
+		public float x;
+		public float y;
+		public float z;
+		public float w;
+
+		public Vector4(float fX, float fY, float fZ, float fW)
+		{
+			x = fX;
+			y = fY;
+			z = fZ;
+			w = fW;
+		}
+
+		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
+
+		public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
+		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
+
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
+	}
+}
