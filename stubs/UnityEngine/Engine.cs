@@ -46,6 +46,8 @@ namespace UnityEngine
 			Screen.orientation = ScreenOrientation.LandscapeLeft;
 			Application.internetReachability = NetworkReachability.NotReachable;
 			QuitRequested = false;
+			AudioListener.pause = false;
+			AudioListener.volume = 1f;
 			PlayerPrefs.Reload();
 		}
 

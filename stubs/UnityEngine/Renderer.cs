@@ -10,7 +10,14 @@ namespace UnityEngine
 		public Material sharedMaterial
 		{
 			get { return m_aMaterials.Length > 0 ? m_aMaterials[0] : null; }
-			set { m_aMaterials = new Material[] { value }; }
+			set
+			{
+				if (m_aMaterials.Length == 0)
+				{
+					m_aMaterials = new Material[1];
+				}
+				m_aMaterials[0] = value;
+			}
 		}
 
 		// The array is copied in and out, as the engine does.
@@ -32,11 +39,7 @@ namespace UnityEngine
 					Material instance = shared == null ? new Material() : new Material(shared);
 					instance.name = (shared == null ? "Default-Material" : shared.name) + " (Instance)";
 					instance.m_owner = this;
-					if (m_aMaterials.Length == 0)
-					{
-						m_aMaterials = new Material[1];
-					}
-					m_aMaterials[0] = instance;
+					sharedMaterial = instance;
 				}
 				return m_aMaterials[0];
 			}
