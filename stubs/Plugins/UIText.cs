@@ -51,34 +51,36 @@ public class UIText
 	}
 }
 
-public class UITextInstance
+// A value, as its callers use it (passed by ref; one never made reads as empty text). Copies share one state, as
+// the plug-in's instances all point into their font's text.
+public struct UITextInstance
 {
-	private readonly UIText m_font;
-	private float m_fDepth;
-	private Color m_color;
-	private bool m_bHidden;
+	private class State
+	{
+		public UIText m_font;
+		public string m_sText;
+		public float m_fX, m_fY, m_fScale, m_fDepth;
+		public Color m_color;
+		public bool m_bHidden;
+	}
+
+	private readonly State m_state;
 
 	internal UITextInstance(UIText font, string sText, float fX, float fY, float fScale, int nDepth, Color color)
 	{
-		m_font = font;
-		text = sText;
-		xPos = fX;
-		yPos = fY;
-		scale = fScale;
-		m_fDepth = nDepth;
-		m_color = color;
+		m_state = new State { m_font = font, m_sText = sText, m_fX = fX, m_fY = fY, m_fScale = fScale, m_fDepth = nDepth, m_color = color };
 	}
 
-	public string text { get; set; }
-	public float xPos { get; set; }
+	public string text { get { return m_state?.m_sText; } set { m_state.m_sText = value; } }
+	public float xPos { get { return m_state.m_fX; } set { m_state.m_fX = value; } }
 	// Down from the top edge.
-	public float yPos { get; set; }
-	public float scale { get; set; }
+	public float yPos { get { return m_state.m_fY; } set { m_state.m_fY = value; } }
+	public float scale { get { return m_state.m_fScale; } set { m_state.m_fScale = value; } }
 
 	// In the toolkit's position convention: (xPos, -yPos, depth).
 	public Vector3 getPosition()
 	{
-		return new Vector3(xPos, -yPos, m_fDepth);
+		return new Vector3(xPos, -yPos, m_state.m_fDepth);
 	}
 
 	// Places the instance at a position in the toolkit's convention (as getPosition answers).
@@ -86,27 +88,27 @@ public class UITextInstance
 	{
 		xPos = vPosition.x;
 		yPos = -vPosition.y;
-		m_fDepth = vPosition.z;
+		m_state.m_fDepth = vPosition.z;
 	}
 
 	public Vector2 getSize()
 	{
-		return m_font.sizeForText(text, scale);
+		return m_state.m_font.sizeForText(text, scale);
 	}
 
 	public void showText()
 	{
-		m_bHidden = false;
+		m_state.m_bHidden = false;
 	}
 
 	public void hideText()
 	{
-		m_bHidden = true;
+		m_state.m_bHidden = true;
 	}
 
 	public void setColorForAllLetters(Color color)
 	{
-		m_color = color;
+		m_state.m_color = color;
 	}
 
 	// A coroutine (the caller starts it): moves the instance by vBy over fDuration seconds, eased.

@@ -38,7 +38,7 @@ namespace UnityEngine
 			ScenesLoaded.Clear();
 			Log.Clear();
 			Input.Reset();
-			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0f;
+			Time.time = Time.deltaTime = Time.realtimeSinceStartup = g_fFixedTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = 0.02f;
@@ -113,22 +113,31 @@ namespace UnityEngine
 
 		// One frame: input, fixed step and physics, Start/Update, coroutines, LateUpdate, OnGUI,
 		// then queued destroys and level loads.
+		// Each frame stands for this much real time: a 60 frames per second device.
+		private const float k_fFrameTime = 1f / 60f;
+		private const int k_nMaxFixedSteps = 4;
+		private static float g_fFixedTime;
+
 		public static void Frame()
 		{
 			Time.frameCount++;
-			Time.deltaTime = Time.fixedDeltaTime * Time.timeScale;
+			Time.deltaTime = k_fFrameTime * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.realtimeSinceStartup += Time.fixedDeltaTime;
+			Time.realtimeSinceStartup += k_fFrameTime;
+			g_fFixedTime += Time.deltaTime;
 			g_bInFrame = true;
 			try
 			{
 				Input.BeginFrame();
 				Scene.StartPending();
-				if (Time.timeScale > 0f)
+				// Fixed steps keep pace with game time, as many as it has run past (a few at most).
+				for (int i = 0; i < k_nMaxFixedSteps && Time.fixedDeltaTime > 0f && g_fFixedTime >= Time.fixedDeltaTime * 0.999f; ++i)
 				{
+					g_fFixedTime -= Time.fixedDeltaTime;
 					Scene.Broadcast("FixedUpdate", null, true);
 					Physics.Simulate(Time.fixedDeltaTime);
 				}
+				g_fFixedTime = Mathf.Min(g_fFixedTime, Time.fixedDeltaTime);
 				Scene.StartPending();
 				Scene.Broadcast("Update", null, true);
 				Scene.RunCoroutines();

@@ -93,15 +93,20 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
+		// Types whose requirements are being added (two scripts may require each other).
+		private static readonly List<Type> g_lAdding = new List<Type>();
+
 		public Component AddComponent(Type type)
 		{
+			g_lAdding.Add(type);
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				if (!r.m_type.IsAbstract && GetComponent(r.m_type) == null)
+				if (!r.m_type.IsAbstract && GetComponent(r.m_type) == null && !g_lAdding.Contains(r.m_type))
 				{
 					AddComponent(r.m_type);
 				}
 			}
+			g_lAdding.Remove(type);
 			Component c = Scene.AddRaw(this, type);
 			Scene.InitFields(c, typeof(Component), 0);
 			if (c is MonoBehaviour mb && !m_bTemplate && activeInHierarchy)
