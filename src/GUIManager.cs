@@ -334,8 +334,8 @@ public class GUIManager : MonoBehaviour
 	private AudioSource m_audioSource;
 	private Texture2D m_plainTexture;
 	private int m_nDialogFrame = -2;
-	// Touch rects of the holdable buttons the current press began on.
-	private List<Rect> m_pressedRects = new List<Rect>();
+	// Where the current press began, in screen GUI coordinates.
+	private Vector2 m_vPressPoint = new Vector2(-1.0f, -1.0f);
 	#endregion Member_Variables
 	#region Properties
 	// The instance that woke in the current scene.
@@ -439,12 +439,11 @@ public class GUIManager : MonoBehaviour
 		}
 	}
 
-	// A new press forgets the buttons the last one began on.
 	private void Update()
 	{
 		if(Input.GetMouseButtonDown(0))
 		{
-			m_pressedRects.Clear();
+			m_vPressPoint = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 		}
 	}
 	#endregion MonoBehaviour_Callbacks
@@ -558,12 +557,9 @@ public class GUIManager : MonoBehaviour
 		// Buttons under a dialog do not answer
 		if(bEnabled && !IsDialogOpen)
 		{
-			bool bInside = touchRect.Contains(Event.current.mousePosition);
-			if(bInside && Input.GetMouseButtonDown(0))
-			{
-				m_pressedRects.Add(touchRect);
-			}
-			bool bPressedHere = bInside && m_pressedRects.Contains(touchRect);
+			// The press point is moved into the open group's coordinates, as the mouse is.
+			Vector2 vGroupOffset = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) - Event.current.mousePosition;
+			bool bPressedHere = touchRect.Contains(Event.current.mousePosition) && touchRect.Contains(m_vPressPoint - vGroupOffset);
 			bHeld = bPressedHere && Input.GetMouseButton(0);
 			bReleased = bPressedHere && Input.GetMouseButtonUp(0);
 		}

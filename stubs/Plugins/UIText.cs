@@ -9,8 +9,11 @@ public class UIText
 	private const float k_fGlyphWidth = 16f;
 	private const float k_fGlyphHeight = 32f;
 
+	internal UIToolkit m_toolkit;
+
 	public UIText(UIToolkit toolkit, string sFontName, string sTextureName, bool bFontNameAlreadyHD = false)
 	{
+		m_toolkit = toolkit;
 	}
 
 	// Width of the longest line, height of all lines.
@@ -68,7 +71,9 @@ public struct UITextInstance
 
 	internal UITextInstance(UIText font, string sText, float fX, float fY, float fScale, int nDepth, Color color)
 	{
-		m_state = new State { m_font = font, m_sText = sText, m_fX = fX, m_fY = fY, m_fScale = fScale, m_fDepth = nDepth, m_color = color };
+		State state = new State { m_font = font, m_sText = sText, m_fX = fX, m_fY = fY, m_fScale = fScale, m_fDepth = nDepth, m_color = color };
+		m_state = state;
+		font.m_toolkit.Show(() => { Vector2 vSize = font.sizeForText(state.m_sText ?? string.Empty, state.m_fScale); return new Rect(state.m_fX, state.m_fY, vSize.x, vSize.y); }, () => null, () => state.m_bHidden || state.m_color.a <= 0f ? null : state.m_sText);
 	}
 
 	public string text { get { return m_state?.m_sText; } set { m_state.m_sText = value; } }
