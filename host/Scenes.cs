@@ -17,9 +17,11 @@ public static class Scenes
 	public const int k_nLockedLevel = 2;
 	public const int k_nLockedLevelPoints = 5;
 
-	public static readonly string[] k_asCarNames = { "Cruiser", "Interceptor" };
-	public static readonly string[] k_asCarPrefabs = { "CarCruiser", "CarInterceptor" };
+	public static readonly string[] k_asCarNames = { "Cruiser", "Interceptor", "Enforcer" };
+	public static readonly string[] k_asCarPrefabs = { "CarCruiser", "CarInterceptor", "CarEnforcer" };
 	public const int k_nLockedCarPoints = 10;
+	// The car only a purchase unlocks, with a Buy button in the garage.
+	public const int k_nCarForSale = 2;
 	public const string k_sSkinName = "Stripes";
 	public const string k_sSplashFrame = "SplashFrame{0}";
 	public const string k_sInstaRamParticles = "InstaRamParticles";
@@ -33,6 +35,7 @@ public static class Scenes
 	public static void Start(string sSaveDir, string sObbDir, int nWidth = 1280, int nHeight = 720)
 	{
 		Engine.Reset();
+		g_levelExtras = null;
 		Engine.SetScreen(nWidth, nHeight);
 		Engine.SetPersistentDataPath(sSaveDir);
 		GooglePlayDownloader.g_sExpansionFilePath = sObbDir;
@@ -92,6 +95,9 @@ public static class Scenes
 		splash.m_playButtonPos = new Vector2(0.4f, 0.55f);
 		splash.m_playButtonSize = new Vector2(0.2f, 0.2f);
 		splash.m_playButtonGlowTexture = Tex("GuiBtnBigStartGlow");
+		splash.m_leaderboardIcon = Image(0.02f, 0.8f, 0.08f, 1.0f, "GuiBtnLeaderboards");
+		splash.m_GooglePlusSignInIcon = Image(0.9f, 0.8f, 0.08f, 1.0f, "GuiBtnGPlusSignIn");
+		splash.m_GooglePlusSignOutIcon = Image(0.9f, 0.8f, 0.08f, 1.0f, "GuiBtnGPlusSignOut");
 
 		mainMenu.m_levelList = Levels();
 		mainMenu.m_carouselItemBackground = Tex("GuiPanelMission");
@@ -106,13 +112,14 @@ public static class Scenes
 		mainMenu.m_unlockTutorialText = Image(0.05f, 0.75f, 0.9f, 9.0f);
 
 		garage.m_carDescriptionList = Cars();
-		garage.m_vehicleSkinList = new GameManager.VehicleSkinDef[] { new GameManager.VehicleSkinDef { m_sName = k_sSkinName, m_sResourceName = k_sSkinName, m_sRefName = k_sSkinName, m_bIsLocked = true } };
+		garage.m_vehicleSkinList = new GameManager.VehicleSkinDef[] { new GameManager.VehicleSkinDef { m_sName = k_sSkinName, m_sResourceName = "heatskin" + k_sSkinName.ToLower(), m_sRefName = k_sSkinName, m_bIsLocked = true } };
 		garage.m_statList = new GarageScreen.StatMeter[5];
 		for (int i = 0; i < garage.m_statList.Length; ++i)
 		{
 			garage.m_statList[i] = new GarageScreen.StatMeter { m_texture = Tex("GuiStatMeter" + (i + 1)), m_superCopTexture = Tex("GuiStatMeterSuperCop") };
 		}
 		garage.m_vehicleLockedTitleBackgrnd = Tex("GuiTitleLocked");
+		garage.m_BuyNowUnselectedButtonBackgrnd = Tex("GuiBtnBuyNow");
 		garage.m_vehicleUnlockedTitleBackgrnd = Tex("GuiTitleUnlocked");
 		garage.m_vehicleSelectedTitleBackgrnd = Tex("GuiTitleSelected");
 		garage.m_garageBottomBar = Image(0.0f, 0.8f, 1.0f, 10.0f, "GuiGarageBottomBar");
@@ -124,16 +131,26 @@ public static class Scenes
 		garage.m_skinButtonsDisabled = new Texture[] { Tex("GuiBtnSkinDefaultOff"), Tex("GuiBtnSkin" + k_sSkinName + "Off") };
 
 		store.m_carouselItemBackground = Tex("GuiPanelStore");
-		store.m_storeGroupDescriptionList = new StoreScreen.StoreGroupDescript[] { StoreGroup("SuperCop", "heatsupercop_pack1"), StoreGroup("InstaRam", "heatinstaram_pack1") };
+		// The daily and notification rewards are collected through the Reward item.
+		StoreScreen.StoreGroupDescript reward = StoreGroup(GameManager.k_sRewardKey, GameManager.k_sRewardKey);
+		reward.m_eProductType = StoreScreen.EProductType.NonReplenishable;
+		reward.m_purchasableItemDescriptionList[0].m_transactionType = StoreScreen.StoreTransactionType.k_eReward;
+		reward.m_purchasableItemDescriptionList[0].m_sRewardId = GameManager.k_sRewardKey;
+		store.m_storeGroupDescriptionList = new StoreScreen.StoreGroupDescript[] { StoreGroup("SuperCop", "heatsupercop_pack1"), StoreGroup("InstaRam", "heatinstaram_pack1"), reward };
 
 		options.m_about = new string[] { "Version " };
+		options.m_resetButton = Image(0.3f, 0.75f, 0.4f, 4.0f, "GuiBtnReset");
 
 		frontEnd.m_initialScreen = splash;
 		frontEnd.m_returnScreen = mainMenu;
+		frontEnd.m_lockedReactionPanel = Image(0.2f, 0.15f, 0.6f, 1.6f, "GuiPanelLocked");
+		frontEnd.m_lockedReactionBackButton = Image(0.45f, 0.75f, 0.1f, 1.0f, "GuiBtnBack");
+		frontEnd.m_lockedPanels = new FrontEnd.LockedReactionPanelLayout[] { LockedPanel(FrontEnd.ELockedReactionPanelType.k_eLevel, "MISSION LOCKED", "Earn {0} more stars to unlock it"), LockedPanel(FrontEnd.ELockedReactionPanelType.k_eVehicle, "CAR LOCKED", "Earn {0} more stars to unlock this car") };
 		frontEnd.m_rankList = new GameManager.RankDef[] { Rank("Rookie", 0), Rank("Sergeant", 5) };
 		frontEnd.m_consumableList = new GameManager.ConsumableDef[] { Consumable("SuperCop", GameManager.EConsumableType.k_eSuperCop, 1), Consumable("Stunner", GameManager.EConsumableType.k_eStunner, 0), Consumable("InstaRam", GameManager.EConsumableType.k_eInstaRam, 1) };
 		frontEnd.m_dailyReward = new GameManager.ConsumableReward[] { new GameManager.ConsumableReward(GameManager.EConsumableType.k_eSuperCop, 1) };
 		frontEnd.m_notificationList = new GameManager.Notification[] { new GameManager.Notification { m_nTimeInSeconds = 24 * 60 * 60, m_eRewards = new GameManager.ConsumableReward[] { new GameManager.ConsumableReward(GameManager.EConsumableType.k_eInstaRam, 1) } } };
+		frontEnd.m_rewardInterstitial = Image(0.2f, 0.15f, 0.6f, 2.0f, "GuiRewardInterstitial");
 		frontEnd.m_topBar = Image(0.0f, 0.0f, 1.0f, 10.0f, "GuiTopBar");
 		frontEnd.m_bottomBar = Image(0.0f, 0.0f, 1.0f, 10.0f, "GuiBottomBar");
 		frontEnd.m_ratingStar = Image(0.02f, 0.3f, 0.05f, 1.0f, "GuiIconStar");
@@ -190,6 +207,8 @@ public static class Scenes
 				m_sStoreId = sName.ToLower(),
 				m_sGoogleStoreId = sName.ToLower(),
 				m_isLocked = i > 0,
+				m_unlockType = i == k_nCarForSale ? GarageScreen.EUnlockType.k_ePurchaseOnly : GarageScreen.EUnlockType.k_eStar,
+				m_bCanBuy = i == k_nCarForSale,
 				m_nPointsToUnlock = i > 0 ? k_nLockedCarPoints : 0,
 				m_nSpeed = 2 + i,
 				m_nHealth = 3,
@@ -219,6 +238,9 @@ public static class Scenes
 	}
 
 	// ---- level ----
+
+	// What a test's job adds to the level scene: called with the LevelManager object before it wakes (cleared by Start).
+	public static System.Action<GameObject> g_levelExtras;
 
 	// Any level scene: the ground, the player's place (LevelManager swaps the car prefab in), a felon on a loop, the
 	// camera and the LevelManager object with the mode of the current level's type.
@@ -255,6 +277,8 @@ public static class Scenes
 		go.AddComponent<CameraScript>().m_tTarget = goPlayer.transform;
 		PauseMenu pause = go.GetComponent<PauseMenu>();
 		pause.m_textureLeftNavButton = pause.m_textureCentreNavButton = pause.m_textureRightNavButton = pause.m_textureRightLockedNavButton = new Texture2D(224, 64) { name = "GuiBtnNav" };
+		PushButton(pause.m_superCopPushButton, 0.35f, "HudSuperCopPlate", 0.5f);
+		PushButton(pause.m_instaRamPushButton, 0.55f, "HudInstaramCounter", 0.5f);
 		switch (eType)
 		{
 		case GameManager.ELevelType.k_eEscape:
@@ -270,6 +294,10 @@ public static class Scenes
 		default:
 			go.AddComponent<ChaseMode>().m_oTargets = new GameObject[] { goFelon };
 			break;
+		}
+		if (g_levelExtras != null)
+		{
+			g_levelExtras(go);
 		}
 		go.SetActive(true);
 	}
@@ -347,11 +375,15 @@ public static class Scenes
 		return go;
 	}
 
+	// Under a pivot of its own, which CarPhysics turns to steer the wheel (the wheel's parent).
 	private static Transform Wheel(GameObject goCar, string sName, float fX, float fZ)
 	{
+		Transform tPivot = new GameObject(sName + "Pivot").transform;
+		tPivot.parent = goCar.transform;
+		tPivot.localPosition = new Vector3(fX, 0.4f, fZ);
 		Transform tWheel = new GameObject(sName).transform;
-		tWheel.parent = goCar.transform;
-		tWheel.localPosition = new Vector3(fX, 0.4f, fZ);
+		tWheel.parent = tPivot;
+		tWheel.localPosition = Vector3.zero;
 		GameObject goTyre = new GameObject("Tyre");
 		goTyre.AddComponent<MeshRenderer>();
 		goTyre.transform.parent = tWheel;
@@ -393,11 +425,17 @@ public static class Scenes
 		button.m_destinationScreen = destination;
 	}
 
-	private static void PushButton(GUIManager.GUIPushButton button, float fX, string sTexture)
+	private static void PushButton(GUIManager.GUIPushButton button, float fX, string sTexture, float fY = 0.1f)
 	{
-		button.m_backGlow = Image(fX, 0.1f, 0.1f, 1.0f, "GuiBtnGlow");
+		button.m_backGlow = Image(fX, fY, 0.1f, 1.0f, "GuiBtnGlow");
 		button.m_button = Image(0.0f, 0.0f, 1.0f, 1.0f, sTexture);
 		button.m_countText = Text("", 0.6f, 0.6f, 0.4f, 0.4f);
+	}
+
+	// A heading and a body (the body gets the amount still needed as {0}), laid out in the locked panel.
+	private static FrontEnd.LockedReactionPanelLayout LockedPanel(FrontEnd.ELockedReactionPanelType eType, string sHeading, string sBody)
+	{
+		return new FrontEnd.LockedReactionPanelLayout { m_type = eType, m_texts = new GUIManager.GUIText[] { Text(sHeading, 0.05f, 0.1f, 0.9f, 0.2f), Text(sBody, 0.05f, 0.4f, 0.9f, 0.3f) }, m_iconWords = new string[0], m_icons = new GUIManager.GUIImage[0] };
 	}
 
 	private static GameManager.RankDef Rank(string sName, int nPointsToUnlock)

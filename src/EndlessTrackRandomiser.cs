@@ -77,7 +77,7 @@ public class EndlessTrackRandomiser : MonoBehaviour
 		iRandomStartTile = Random.Range(1, tTilesStartOne.Count) - 1;
 		GameObject gRandomStartTile = tTilesStartOne[iRandomStartTile].gameObject;
 
-		Instantiate(gRandomStartTile, Vector3.zero, Quaternion.identity);
+		((GameObject)Instantiate(gRandomStartTile, Vector3.zero, Quaternion.identity)).SetActiveRecursively(true);
 	}
 
 	void OnTriggerEnter(Collider cBaseCollider)
@@ -255,6 +255,7 @@ public class EndlessTrackRandomiser : MonoBehaviour
 		// The new tile's origin is placed on the anchor; its own start anchor offset is not
 		// subtracted.
 		GameObject gTemp = (GameObject)Instantiate(tSatellite.gameObject, tAnchorThis.position, Quaternion.identity);
+		gTemp.SetActiveRecursively(true);
 		tSatelliteTiles.Add(gTemp.transform);
 	}
 }

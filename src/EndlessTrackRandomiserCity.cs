@@ -97,6 +97,7 @@ public class EndlessTrackRandomiserCity : MonoBehaviour
 		GameObject gRandomStartTile = tTilesStart1000[iRandomStartTile].gameObject;
 
 		GameObject gFirstTile = (GameObject)Instantiate(gRandomStartTile, Vector3.zero, Quaternion.identity);
+		gFirstTile.SetActiveRecursively(true);
 		// The first tile is marked as joined by its 1000 side, so no tile is grown back from that
 		// anchor.
 		gFirstTile.name += "_1000";
@@ -354,6 +355,7 @@ public class EndlessTrackRandomiserCity : MonoBehaviour
 		int iRandomStartTile = Random.Range(0, tStartList.Count);
 		Transform tSatellite = tStartList[iRandomStartTile];
 		GameObject gTemp = (GameObject)Instantiate(tSatellite.gameObject, tAnchorThis.position, Quaternion.identity);
+		gTemp.SetActiveRecursively(true);
 		gTemp.name += "_" + sTileID;
 
 		// The lookup goes by name and path, so it finds whichever object in the scene has this

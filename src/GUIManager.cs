@@ -542,7 +542,8 @@ public class GUIManager : MonoBehaviour
 	#region Button_Functionality
 	// Draws the texture in drawRect moved by vOffset (bouncing if asked, no bigger than
 	// fMaxBounceSize pixels, pushed in while held) and gives where it was drawn. True in the frame
-	// a press that began in touchRect is released in it. Rects are in the current GUI group.
+	// a press that began in touchRect is released in it, enabled or not (a disabled one is not
+	// pushed in: callers act on a disabled button's tap themselves). Rects are in the current GUI group.
 	public bool GUIHoldableButton(Rect touchRect, Vector2 vOffset, Rect drawRect, Texture texture, bool bEnabled, out Rect drawnRect, bool bBounce = false, float fMaxBounceSize = float.MaxValue)
 	{
 		return GUIHoldableButton(touchRect, vOffset, drawRect, texture, bEnabled, false, false, null, Color.white, 0.0f, out drawnRect, bBounce, fMaxBounceSize);
@@ -555,7 +556,7 @@ public class GUIManager : MonoBehaviour
 		bool bHeld = false;
 		bool bReleased = false;
 		// Buttons under a dialog do not answer
-		if(bEnabled && !IsDialogOpen)
+		if(!IsDialogOpen)
 		{
 			// The press point is moved into the open group's coordinates, as the mouse is.
 			Vector2 vGroupOffset = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) - Event.current.mousePosition;
@@ -572,7 +573,7 @@ public class GUIManager : MonoBehaviour
 			float fHeight = Mathf.Min(rect.height * fScale, fMaxBounceSize);
 			rect = new Rect(rect.x + (rect.width - fWidth) * 0.5f, rect.y + (rect.height - fHeight) * 0.5f, fWidth, fHeight);
 		}
-		if(bHeld)
+		if(bHeld && bEnabled)
 		{
 			rect.y += rect.height * k_fPressDepth;
 		}

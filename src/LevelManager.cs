@@ -2668,7 +2668,7 @@ public class LevelManager : MonoBehaviour
 
             if (GameManager.Get.CurrentLevelType != GameManager.ELevelType.k_eTutorial)
             {
-                GameManager.Get.ConsumeConsumables(GameManager.EConsumableType.k_eInstaRam);
+                GameManager.Get.ConsumeConsumables(GameManager.EConsumableType.k_eInstaRam, false);
 
                 // A warning shows when exactly one insta-ram is left after this use.
                 if (m_nInstaRamsAvailable == 1)
@@ -2728,7 +2728,7 @@ public class LevelManager : MonoBehaviour
 
             if (GameManager.Get.CurrentLevelType != GameManager.ELevelType.k_eTutorial)
             {
-                GameManager.Get.ConsumeConsumables(GameManager.EConsumableType.k_eSuperCop);
+                GameManager.Get.ConsumeConsumables(GameManager.EConsumableType.k_eSuperCop, false);
 
                 if (m_nSuperCopsAvailable == 1)
                 {

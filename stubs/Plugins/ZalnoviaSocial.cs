@@ -123,7 +123,8 @@ public class ZalnoviaSocial : ZalnoviaSingleton<ZalnoviaSocial>
 		}
 	}
 
-	// Answers each leaderboard that has a kept score, with the local player's best.
+	// Answers each leaderboard that has a kept score, with the local player's best. The boards are of elapsed time
+	// in hundredths, which the service answers in thousandths.
 	public void RequestScores(ESocialProvider eProvider)
 	{
 		foreach (KeyValuePair<string, int> pair in new Dictionary<string, int>(m_bestScores))
@@ -131,7 +132,7 @@ public class ZalnoviaSocial : ZalnoviaSingleton<ZalnoviaSocial>
 			GPGScore score = new GPGScore();
 			score.playerId = k_sLocalPlayerId;
 			score.displayName = k_sLocalPlayerName;
-			score.value = pair.Value;
+			score.value = pair.Value * 10L;
 			if (loadScoresSucceededEvent != null)
 			{
 				loadScoresSucceededEvent(pair.Key, new List<GPGScore> { score });

@@ -2,45 +2,217 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+// Issue 11 job 7, driving: each control scheme that ControlManager selects from the options moves the player's car
+// as the scheme says. The car starts at the origin heading along +z, so x is to its right and z ahead of it.
 public class DrivingTests
 {
-	private readonly ITestOutputHelper m_out;
-	public DrivingTests(ITestOutputHelper o) { m_out = o; }
+	// A pursuit level, started from the title screen with the options' control scheme and hand (and what addToLevel
+	// builds in the level scene), at its first frame of play. Answers the player's car.
+	internal static GameObject Play(World world, GameManager.EControlType eControls = GameManager.EControlType.kPush, bool bLeftHanded = false, Action<GameObject> addToLevel = null)
+	{
+		world.ToTitle();
+		Scenes.g_levelExtras = addToLevel;
+		GameManager.Get.ControlType = eControls;
+		GameManager.Get.IsControlLeftHanded = bLeftHanded;
+		GameManager.Get.LoadLevel(0);
+		world.RunUntil(() => LevelManager.Get != null && LevelManager.State == LevelManager.ELevelState.k_eWaitToPlay, 600);
+		Engine.Key(KeyCode.S);
+		world.RunUntil(() => LevelManager.State == LevelManager.ELevelState.k_ePlaying, 3);
+		return LevelManager.GetPlayer1();
+	}
 
+	// Finger 1 put down at A and dragged to B (fractions of the screen from its top-left), then 1.5 s of driving.
+	private static Vector3 Drag(GameObject goCar, float fX0, float fY0, float fX1, float fY1)
+	{
+		Engine.TouchDown(1, fX0 * Screen.width, fY0 * Screen.height);
+		Engine.Frames(3);
+		Engine.TouchMove(1, fX1 * Screen.width, fY1 * Screen.height);
+		Engine.Frames(90);
+		return goCar.transform.position;
+	}
+
+	// The side (-1 left, 0 neither, 1 right) and way (-1 back, 0 still, 1 ahead) the car went.
+	private static void AssertWent(Vector3 vPos, int nSide, int nAhead, string sWhat)
+	{
+		Func<float, int> sign = f => Mathf.Abs(f) < 1.0f ? 0 : (int)Mathf.Sign(f);
+		Assert.True(sign(vPos.x) == nSide && sign(vPos.z) == nAhead, sWhat + " took the car to " + vPos);
+	}
+
+	// The joypad (on the right of a right-handed player) and the slider are grabbed and pulled; Follow drives to the
+	// touch, Push away from it; Draw follows the line drawn, Gesture the finger's move from where it landed (here
+	// left of the car). The slider's reverse controls, its default, steer against the thumb. Follow leaves touches
+	// in the top fifth of the screen to the HUD.
 	[Theory]
-	[InlineData(GameManager.EControlType.kJoyPad, 0.13f, 0.83f, 0.2f, 0.78f)]
-	[InlineData(GameManager.EControlType.kSliderBar, 0.5f, 0.9f, 0.6f, 0.9f)]
-	[InlineData(GameManager.EControlType.kSliderBar, 0.5f, 0.9f, 0.4f, 0.9f)]
-	[InlineData(GameManager.EControlType.kFollow, 0.7f, 0.3f, 0.7f, 0.3f)]
-	[InlineData(GameManager.EControlType.kPush, 0.3f, 0.9f, 0.3f, 0.9f)]
-	[InlineData(GameManager.EControlType.kDraw, 0.5f, 0.45f, 0.8f, 0.3f)]
-	[InlineData(GameManager.EControlType.kGesture, 0.2f, 0.6f, 0.4f, 0.5f)]
-	public void Explore(GameManager.EControlType e, float ax, float ay, float bx, float by)
+	[InlineData(GameManager.EControlType.kJoyPad, 0.87f, 0.83f, 0.94f, 0.78f, 1, 1)]
+	[InlineData(GameManager.EControlType.kSliderBar, 0.5f, 0.9f, 0.6f, 0.9f, -1, 1)]
+	[InlineData(GameManager.EControlType.kFollow, 0.7f, 0.3f, 0.7f, 0.3f, 1, 1)]
+	[InlineData(GameManager.EControlType.kFollow, 0.7f, 0.1f, 0.7f, 0.1f, 0, 0)]
+	[InlineData(GameManager.EControlType.kPush, 0.3f, 0.9f, 0.3f, 0.9f, 1, 1)]
+	[InlineData(GameManager.EControlType.kDraw, 0.5f, 0.45f, 0.8f, 0.3f, 1, 1)]
+	[InlineData(GameManager.EControlType.kGesture, 0.2f, 0.6f, 0.4f, 0.5f, 1, 1)]
+	public void ADragSteersTheCarAsItsSchemeSays(GameManager.EControlType eControls, float fX0, float fY0, float fX1, float fY1, int nSide, int nAhead)
 	{
 		using (World world = new World())
 		{
-			world.ToTitle();
-			GameManager.Get.ControlType = e;
-			GameManager.Get.LoadLevel(0);
-			world.RunUntil(() => LevelManager.Get != null && LevelManager.State == LevelManager.ELevelState.k_eWaitToPlay, 2000);
-			Engine.Key(KeyCode.S);
-			Engine.Frames(2);
-			GameObject p = LevelManager.GetPlayer1();
-			Camera cam = LevelManager.GetCamera();
-			float w = Screen.width, h = Screen.height;
-			m_out.WriteLine("cam " + cam.transform.position + " fwd " + cam.transform.forward);
-			m_out.WriteLine("car on screen " + cam.WorldToScreenPoint(p.transform.position));
-			Engine.TouchDown(1, ax * w, ay * h);
+			AssertWent(Drag(Play(world, eControls), fX0, fY0, fX1, fY1), nSide, nAhead, eControls.ToString());
+		}
+	}
+
+	// A finger put down in the middle of a D-pad button ("Up", "Down", "Left" or "Right").
+	internal static void Press(GameObject goCar, int nFinger, string sButton)
+	{
+		TouchDPadControl dpad = goCar.GetComponent<TouchDPadControl>();
+		float fHalf = dpad.m_fDPadButtonSize * 0.5f * Screen.width;
+		Vector2 v = (Vector2)typeof(TouchDPadControl).GetField("m_vDPad" + sButton + "Position").GetValue(dpad);
+		Engine.TouchDown(nFinger, v.x * Screen.width + fHalf, v.y * Screen.height + fHalf);
+	}
+
+	// Each D-pad button held by a finger of its own: Up drives, Down reverses, Right steers, Up and Down cancel.
+	[Theory]
+	[InlineData("Up Right", 1, 1)]
+	[InlineData("Down", 0, -1)]
+	[InlineData("Up Down", 0, 0)]
+	public void DPadButtonsDriveAndSteer(string sButtons, int nSide, int nAhead)
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = Play(world, GameManager.EControlType.kDPad);
+			string[] asButtons = sButtons.Split(' ');
+			for (int i = 0; i < asButtons.Length; ++i)
+			{
+				Press(goCar, i + 1, asButtons[i]);
+			}
+			Engine.Frames(90);
+			AssertWent(goCar.transform.position, nSide, nAhead, sButtons);
+		}
+	}
+
+	// The joypad sits on the steering hand's side (mirrored for a left-handed player) and only a touch on its thumb
+	// grabs it; how far the thumb is pulled up sets the speed (the path's length against its full-throttle length).
+	[Theory]
+	[InlineData(true, 0.13f, 0.25f, 10.0f, 100.0f)]
+	[InlineData(false, 0.13f, 0.25f, 0.0f, 0.01f)]
+	[InlineData(false, 0.87f, 0.04f, 0.1f, 2.0f)]
+	public void TheJoypadIsOnTheHandsSideAndItsPullSetsTheSpeed(bool bLeftHanded, float fX, float fPull, float fMinSpeed, float fMaxSpeed)
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = Play(world, GameManager.EControlType.kJoyPad, bLeftHanded);
+			Drag(goCar, fX, 0.83f, fX, 0.83f - fPull);
+			float fSpeed = goCar.rigidbody.velocity.magnitude;
+			Assert.True(fSpeed >= fMinSpeed && fSpeed <= fMaxSpeed, "speed " + fSpeed);
+		}
+	}
+
+	// The length of drawn line left ahead of the car sets its throttle, which falls to nothing at the line's end.
+	[Fact]
+	public void TheDrawnLineLeftAheadSetsTheThrottle()
+	{
+		using (World world = new World())
+		{
+			CarPhysics car = Play(world, GameManager.EControlType.kDraw).GetComponent<CarPhysics>();
+			Engine.TouchDown(1, 0.5f * Screen.width, 0.45f * Screen.height);
 			Engine.Frames(3);
-			Engine.TouchMove(1, (ax + bx) * 0.5f * w, (ay + by) * 0.5f * h);
-			Engine.Frames(3);
-			Engine.TouchMove(1, bx * w, by * h);
-			var jp = p.GetComponent<TouchJoyPadControl>();
-			foreach (var f in typeof(TouchJoyPadControl).GetFields(System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public)) m_out.WriteLine(f.Name + "=" + f.GetValue(jp));
-			m_out.WriteLine("enabled " + jp.enabled + " touches " + Input.touchCount);
-			for (int i = 0; i < 8; i++) { Engine.Frames(10); m_out.WriteLine("player " + p.transform.position + " fwd " + p.transform.forward + " v " + p.rigidbody.velocity); }
+			Engine.TouchMove(1, 0.5f * Screen.width, 0.3f * Screen.height);
+			Engine.Frame();
+			Engine.TouchUp(1);
+			Engine.Frames(40);
+			float fThrottle = car.GetThrottle();
+			Engine.Frames(120);
+			Assert.InRange(fThrottle, 0.1f, 0.9f);
+			Assert.Equal(0.0f, car.GetThrottle());
+			Assert.True(car.transform.position.z > 5.0f, "car at " + car.transform.position);
+		}
+	}
+}
+
+// Issue 11 job 8, ramming: the ram button throws the player's car at the nearest felon ahead; pressed again while the
+// ram recharges, it spends an insta-ram from stock.
+public class RammingTests
+{
+	// The felon stopped fDist ahead of the player's car (behind it when negative), turned by fYaw from its heading.
+	internal static GameObject Park(GameObject goCar, float fDist, float fYaw)
+	{
+		GameObject goFelon = GameObject.Find("Felon");
+		goFelon.transform.position = goCar.transform.position + goCar.transform.forward * fDist;
+		goFelon.transform.rotation = goCar.transform.rotation * Quaternion.Euler(0.0f, fYaw, 0.0f);
+		goFelon.GetComponent<CarPhysics>().Halt();
+		return goFelon;
+	}
+
+	// A tap on the ram meter, where the HUD draws its plate.
+	internal static void TapRamButton()
+	{
+		Rect r = Engine.Drawn.First(c => c.m_sTexture != null && c.m_sTexture.StartsWith("HudRamCharg")).m_rect;
+		World.Tap(r.center.x, r.center.y);
+	}
+
+	// An insta-ram: the button pressed to ram at nothing (the felon parked behind), the car stopped, then the felon
+	// parked 8 m ahead, turned by fYaw, and the button pressed again while the ram recharges.
+	internal static void InstaRam(GameObject goCar, float fYaw)
+	{
+		Park(goCar, -30.0f, 0.0f);
+		TapRamButton();
+		Engine.Frames(20);
+		goCar.GetComponent<CarPhysics>().Halt();
+		Park(goCar, 8.0f, fYaw);
+		TapRamButton();
+	}
+
+	// A ram, or an insta-ram, into the felon's side damages it and takes it down; one that takes its last health
+	// wrecks it, which counts as a kill as well. Only the insta-ram spends stock.
+	[Theory]
+	[InlineData(false, 100)]
+	[InlineData(true, 100)]
+	[InlineData(false, 10)]
+	public void ARamIntoTheFelonsSideTakesItDown(bool bInstaRam, int nHealth)
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = DrivingTests.Play(world, GameManager.EControlType.kDPad);
+			int nStock = LevelManager.Get.InstaRamsAvailable;
+			GameObject goFelon = GameObject.Find("Felon");
+			CarPhysics felon = goFelon.GetComponent<CarPhysics>();
+			felon.SetHealth(nHealth);
+			if (bInstaRam)
+			{
+				InstaRam(goCar, 90.0f);
+			}
+			else
+			{
+				Park(goCar, 8.0f, 90.0f);
+				TapRamButton();
+			}
+			Engine.Frames(20);
+
+			LevelManager.ScoreRecord score = LevelManager.Get.CalcLevelScore();
+			Assert.True(felon.GetHealth() < nHealth, "felon health " + felon.GetHealth());
+			Assert.Equal(DriveAI.EDriveState.k_eTakedown, goFelon.GetComponent<DriveAI>().DriveState);
+			Assert.Equal(1, score.m_nFelonTDs);
+			Assert.Equal(nHealth > 10 ? 0 : 1, score.m_nFelonKills);
+			Assert.Equal(nHealth > 10, LevelManager.Get.IsAlive(goFelon));
+			Assert.Equal(bInstaRam ? nStock - 1 : nStock, LevelManager.Get.InstaRamsAvailable);
+		}
+	}
+
+	// Rammed in the back the felon only spins out; head on it goes down, and the ram keeps the rammer from harm by
+	// its target for a second, so the player is not hurt either way.
+	[Theory]
+	[InlineData(0.0f, DriveAI.EDriveState.k_eLoseControl, 0)]
+	[InlineData(180.0f, DriveAI.EDriveState.k_eTakedown, 1)]
+	public void WhereTheRamHitsDecidesTheTakedown(float fYaw, DriveAI.EDriveState eState, int nTakedowns)
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = DrivingTests.Play(world, GameManager.EControlType.kDPad);
+			GameObject goFelon = Park(goCar, 8.0f, fYaw);
+			TapRamButton();
+			Engine.Frames(20);
+			Assert.True(goFelon.GetComponent<CarPhysics>().GetHealth() < 100);
+			Assert.Equal(eState, goFelon.GetComponent<DriveAI>().DriveState);
+			Assert.Equal(nTakedowns, LevelManager.Get.CalcLevelScore().m_nFelonTDs);
+			Assert.Equal(100, goCar.GetComponent<CarPhysics>().GetHealth());
 		}
 	}
 }

@@ -1,0 +1,279 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Issue 11, jobs 16-18: props and pickups, the car's effects and sound, and the debug clock, in the host's level scene.
+public class PropsEffectsTests
+{
+	private const float k_fTimePenalty = 10.0f;
+	private const float k_fRoadHeight = 0.25f;
+
+	// The player's car as the host builds it, with a body that flashes, a blob shadow, a bumper that can break off
+	// below half health, siren clips and the damage it takes from scenery.
+	private static GameObject PlayerCar(float fSceneryDamage)
+	{
+		GameObject go = Scenes.MakePlayerCarPrefab(Scenes.k_asCarPrefabs[0]);
+		go.GetComponent<CarPhysics>().m_fSceneryDamageTaken = fSceneryDamage;
+		CarSound sound = go.GetComponent<CarSound>();
+		sound.m_sirenSound = Asset<AudioClip>("Siren");
+		sound.m_wailSound = Asset<AudioClip>("Wail");
+		sound.m_sirenDieSound = Asset<AudioClip>("SirenDie");
+		GameObject goBody = Child(go, "Body", new Vector3(0.0f, 1.0f, 0.0f));
+		goBody.AddComponent<MeshRenderer>().sharedMaterial = Asset<Material>("CruiserSkin");
+		goBody.AddComponent<FlashController>().m_flashMaterial = Asset<Material>("Flash");
+		Child(go, "Shadow", Vector3.zero).AddComponent<BlobShadowController>();
+		GameObject goBumper = Child(go, "Bumper", new Vector3(0.0f, 0.5f, 1.8f));
+		goBumper.AddComponent<Rigidbody>();
+		goBumper.AddComponent<BoxCollider>().size = new Vector3(1.8f, 0.4f, 0.3f);
+		HingeJoint hinge = goBumper.AddComponent<HingeJoint>();
+		hinge.connectedBody = go.GetComponent<Rigidbody>();
+		hinge.breakForce = 60.0f;
+		goBumper.AddComponent<JointController>().m_nHealthToEnableBreak = 50;
+		return go;
+	}
+
+	private static T Asset<T>(string sName) where T : UnityEngine.Object
+	{
+		return (T)Resources.Load(sName, typeof(T));
+	}
+
+	private static GameObject Child(GameObject goParent, string sName, Vector3 vLocal)
+	{
+		GameObject go = new GameObject(sName);
+		go.transform.parent = goParent.transform;
+		go.transform.localPosition = vLocal;
+		return go;
+	}
+
+	// A box across the road ahead of the car (z), a trigger or solid.
+	private static GameObject Box(string sName, float fZ, Vector3 vSize, bool bTrigger)
+	{
+		GameObject go = new GameObject(sName);
+		go.transform.position = new Vector3(0.0f, k_fRoadHeight, fZ);
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = vSize;
+		box.isTrigger = bTrigger;
+		return go;
+	}
+
+	// A pursuit level with the player's car, played.
+	private static GameObject Pursuit(World world, GameObject goCar, Action<GameObject> extras = null)
+	{
+		Engine.RegisterResource(Scenes.k_asCarPrefabs[0], goCar);
+		TutorialCameraTests.PlayLevel(world, GameManager.ELevelType.k_ePursuit, extras);
+		world.RunUntil(() => LevelManager.State == LevelManager.ELevelState.k_eWaitToPlay, 60);
+		Engine.Key(KeyCode.S);
+		world.RunUntil(() => LevelManager.State == LevelManager.ELevelState.k_ePlaying, 10);
+		return LevelManager.GetPlayer1();
+	}
+
+	// A ram sends the car ahead, towards the felon.
+	private static void Ram()
+	{
+		Engine.Key(KeyCode.Space);
+		Engine.Frames(2);
+	}
+
+	private static AudioSource Siren(GameObject goCar)
+	{
+		// CarSound's sources: engine, siren, skid, crash, ram.
+		return goCar.GetComponentsInChildren<AudioSource>()[1];
+	}
+
+	private static GameObject Part(GameObject goCar, string sName)
+	{
+		return goCar.GetComponentsInChildren<Transform>().First(t => t.name == sName).gameObject;
+	}
+
+	private static Renderer Body(GameObject goCar)
+	{
+		return Part(goCar, "Body").GetComponent<Renderer>();
+	}
+
+	// Job 16: on the car's way a prop that scores as a felon kill, a donut piece and a wall that costs time; a timed
+	// lesson then ends the level in success, the piece is saved, and the next run's level leaves it out.
+	[Fact]
+	public void SmashedPropScoresDonutPieceIsCollectedAndSavedAndPenaltyCostsTime()
+	{
+		using (World world = new World())
+		{
+			GameObject goProp = null, goDonut = null;
+			Action<GameObject> course = go =>
+			{
+				GameObject goDebris = new GameObject("Debris");
+				goProp = Box("Hydrant", 6.0f, new Vector3(2.0f, 2.0f, 1.0f), true);
+				goProp.SetActive(false);
+				PropController prop = goProp.AddComponent<PropController>();
+				prop.m_oDestroyPrefabs = new GameObject[] { goDebris };
+				prop.m_bScoreAsFelonKill = true;
+				goProp.SetActive(true);
+				goDonut = Box("DonutPiece", 10.0f, new Vector3(1.0f, 2.0f, 1.0f), true);
+				go.GetComponent<LevelManager>().m_donuts = new DonutController[] { goDonut.AddComponent<DonutController>() };
+				Box("Barrier", 16.0f, new Vector3(10.0f, 2.0f, 1.0f), false).AddComponent<PenaltyController>().m_fTimePenalty = k_fTimePenalty;
+			};
+			TutorialCameraTests.PlayTutorial(world, course, go => new Tutorial.TutorialState[] { TutorialCameraTests.Lesson("WAIT", Tutorial.ESuccessState.k_eTime, 3.0f) });
+			World.Tap(200.0f, 400.0f);
+			Ram();
+			Engine.Frames(60);
+
+			Assert.False(goProp.activeSelf);
+			Assert.True(GameObject.Find("Debris_Hydrant").activeSelf);
+			Assert.Equal(1, LevelManager.Get.CalcLevelScore().m_nFelonKills);
+			Assert.True(goDonut.GetComponent<DonutController>().HasBeenCollected);
+			Assert.True(LevelManager.PlayTime > k_fTimePenalty && LevelManager.PlayTime < k_fTimePenalty + 2.0f, "play time " + LevelManager.PlayTime);
+			world.RunUntil(() => LevelManager.State == LevelManager.ELevelState.k_eOutro, 180);
+
+			world.Restart();
+			TutorialCameraTests.PlayLevel(world, GameManager.ELevelType.k_ePursuit, course);
+			Assert.Equal(1, GameManager.Get.GetLevelOwnedDonutPiecesBitMask(0));
+			Assert.False(goDonut.activeSelf);
+		}
+	}
+
+	// Job 16 and 17: a crash into scenery flashes the car's body and, at half health, frees its bumper; when the joint
+	// breaks (the engine sends OnJointBreak) the bumper comes off and is gone after its timeout.
+	[Fact]
+	public void CrashFlashesTheCarAndABreakablePartComesOffBelowItsHealth()
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = Pursuit(world, PlayerCar(2.0f), go => Box("Wall", 16.0f, new Vector3(10.0f, 2.0f, 1.0f), false));
+			GameObject goBumper = Part(goCar, "Bumper");
+			Joint joint = goBumper.GetComponent<Joint>();
+			Assert.True(float.IsPositiveInfinity(joint.breakForce) && !goBumper.GetComponent<Collider>().enabled);
+
+			Ram();
+			world.RunUntil(() => Body(goCar).sharedMaterial.name == "Flash", 60);
+			Engine.Frames(10);
+			Assert.Equal("CruiserSkin", Body(goCar).sharedMaterial.name);
+			int nHealth = goCar.GetComponent<CarPhysics>().GetHealth();
+			Assert.True(nHealth > 0 && nHealth <= 50, "health " + nHealth);
+			Assert.Equal(0.6f, joint.breakForce, 3);
+			Assert.True(goBumper.GetComponent<Collider>().enabled && goBumper.transform.parent == goCar.transform);
+
+			goBumper.SendMessage("OnJointBreak", 1.0f);
+			Engine.Frames(2);
+			Assert.Null(goBumper.transform.parent);
+			Engine.Frames(9 * 60);
+			Assert.True(goBumper.activeSelf);
+			Engine.Frames(2 * 60);
+			Assert.False(goBumper.activeSelf);
+		}
+	}
+
+	// A wrecked car turns dark and its siren dies away, though the game is over.
+	[Fact]
+	public void WreckedCarGoesDarkAndItsSirenDies()
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = Pursuit(world, PlayerCar(10.0f), go =>
+			{
+				go.GetComponent<LevelManager>().m_darkCarShader = Shader.Find("DarkCar");
+				Box("Wall", 16.0f, new Vector3(10.0f, 2.0f, 1.0f), false);
+			});
+			Ram();
+			world.RunUntil(() => goCar.GetComponent<CarPhysics>().GetHealth() == 0, 60);
+			Engine.Frames(30);
+			Assert.True(LevelManager.Get.IsGameOver());
+			Assert.Equal("CruiserSkinDark", Body(goCar).sharedMaterial.name);
+			Assert.True(Siren(goCar).isPlaying && Siren(goCar).clip.name == "SirenDie");
+		}
+	}
+
+	// Job 17: the siren sounds, the shadow sits on the road under the car, and a super cop gives the car its skin for
+	// the super cop's time.
+	[Fact]
+	public void SirenShadowAndSuperCopSkinFollowTheCar()
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = Pursuit(world, PlayerCar(0.0f));
+			Transform tShadow = Part(goCar, "Shadow").transform;
+			Assert.True(Siren(goCar).isPlaying && Siren(goCar).clip.name == "Siren");
+
+			Rect rect = (Rect)typeof(IngameHUD).GetField("m_superCopSelectRect", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(LevelManager.Get.GetComponent<IngameHUD>());
+			World.Tap(rect.center.x, Screen.height - rect.center.y);
+			Assert.Equal("CruiserSupercop", Body(goCar).sharedMaterial.name);
+			Ram();
+			Engine.Frames(30);
+			Vector3 vCar = goCar.transform.position;
+			Assert.True(vCar.z > 5.0f);
+			Assert.True((tShadow.position - new Vector3(vCar.x, k_fRoadHeight + 0.05f, vCar.z)).magnitude < 0.01f, "shadow at " + tShadow.position + ", car at " + vCar);
+
+			Engine.Frames(8 * 60);
+			Assert.Equal("CruiserSkin", Body(goCar).sharedMaterial.name);
+		}
+	}
+
+	// Outside tutorials the siren starts fast, then a standing car's pips and stays quiet; a tutorial's never sounds.
+	[Theory]
+	[InlineData(GameManager.ELevelType.k_ePursuit)]
+	[InlineData(GameManager.ELevelType.k_eTutorial)]
+	public void SirenOfAStandingCarGoesQuiet(GameManager.ELevelType eType)
+	{
+		using (World world = new World())
+		{
+			GameObject goCar;
+			if (eType == GameManager.ELevelType.k_eTutorial)
+			{
+				Engine.RegisterResource(Scenes.k_asCarPrefabs[0], PlayerCar(0.0f));
+				TutorialCameraTests.PlayTutorial(world, null, go => new Tutorial.TutorialState[] { TutorialCameraTests.Lesson("WAIT", Tutorial.ESuccessState.k_eTime, 100.0f) });
+				World.Tap(200.0f, 400.0f);
+				goCar = LevelManager.GetPlayer1();
+			}
+			else
+			{
+				goCar = Pursuit(world, PlayerCar(0.0f));
+			}
+			Assert.Equal(eType == GameManager.ELevelType.k_ePursuit, Siren(goCar).isPlaying);
+			Engine.Frames(6 * 60);
+			for (int i = 0; i < 6 * 60; ++i)
+			{
+				Engine.Frame();
+				Assert.False(Siren(goCar).isPlaying);
+			}
+			Assert.True(goCar.GetComponent<CarPhysics>().m_fSpeed < 0.1f);
+		}
+	}
+
+	// A car sliding sideways over a skid surface leaves marks on it and skids aloud; one going straight does not.
+	[Theory]
+	[InlineData(45.0f, true)]
+	[InlineData(0.0f, false)]
+	public void SlidingCarLeavesSkidmarks(float fYaw, bool bSlides)
+	{
+		using (World world = new World())
+		{
+			Skidmarks skidmarks = null;
+			Engine.RegisterResource(Scenes.k_asCarPrefabs[0], PlayerCar(0.0f));
+			TutorialCameraTests.PlayTutorial(world, go => skidmarks = Box("Tarmac", 0.0f, new Vector3(60.0f, 1.0f, 60.0f), true).AddComponent<Skidmarks>(), go =>
+			{
+				Tutorial.TutorialState wait = TutorialCameraTests.Lesson("WAIT", Tutorial.ESuccessState.k_eTime, 100.0f);
+				GameObject goStart = new GameObject("Start");
+				goStart.transform.position = Scenes.k_vPlayerStart;
+				goStart.transform.rotation = Quaternion.Euler(0.0f, fYaw, 0.0f);
+				wait.m_startLocation = goStart;
+				return new Tutorial.TutorialState[] { wait };
+			});
+			World.Tap(200.0f, 400.0f);
+			GameObject goCar = LevelManager.GetPlayer1();
+			Vector3[] avBefore = skidmarks.GetComponent<MeshFilter>().mesh.vertices;
+			Ram();
+			Engine.Frames(10);
+			float fSkidVolume = goCar.GetComponentsInChildren<AudioSource>()[2].volume;
+			Engine.Frames(20);
+
+			Vector3[] avAfter = skidmarks.GetComponent<MeshFilter>().mesh.vertices;
+			Vector3[] avMarks = avAfter.Where((v, i) => v != avBefore[i]).ToArray();
+			Assert.Equal(bSlides, avMarks.Length >= 4);
+			Assert.Equal(bSlides, fSkidVolume > 0.0f);
+			Vector3 vCar = goCar.transform.position;
+			foreach (Vector3 v in avMarks)
+			{
+				Assert.True(Mathf.Abs(v.y - 0.02f) < 0.001f && v.z > -3.0f && v.z < vCar.z + 3.0f, "mark at " + v + ", car at " + vCar);
+			}
+		}
+	}
+}
