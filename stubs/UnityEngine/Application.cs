@@ -74,7 +74,8 @@ namespace UnityEngine
 	// Lines go to Engine.Log (and the console while Engine.EchoLog).
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
+		// A release build unless the host says otherwise (Engine.SetDebugBuild).
+		public static bool isDebugBuild { get; internal set; }
 
 		public static void Log(object message, Object context = null)
 		{

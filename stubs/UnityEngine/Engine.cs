@@ -48,6 +48,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			AudioListener.pause = false;
 			AudioListener.volume = 1f;
+			Debug.isDebugBuild = false;
 			PlayerPrefs.Reload();
 		}
 
@@ -71,6 +72,12 @@ namespace UnityEngine
 		public static void SetInternetReachable(bool b)
 		{
 			Application.internetReachability = b ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+		}
+
+		// A development build (Debug.isDebugBuild) or a release one.
+		public static void SetDebugBuild(bool b)
+		{
+			Debug.isDebugBuild = b;
 		}
 
 		public static void RegisterScene(string sName, Action builder)

@@ -9,6 +9,7 @@ public class LevelFlowTests
 {
 	const string k_sFrontEnd = "FrontEnd";
 	const string k_sLevel0 = "Mission01Pursuit";
+	static readonly Vector3 k_vOutOfBounds = new Vector3(0.0f, 0.25f, -60.0f);
 
 	// Boots to the title and loads level nLevel (with what fExtras adds to its LevelManager object) up to the wait
 	// for the player's tap.
@@ -60,6 +61,17 @@ public class LevelFlowTests
 		Assert.StartsWith("LoadingScreen_", Engine.ScenesLoaded[nLoaded]);
 	}
 
+	// An area the player must not stay in, behind the start.
+	static void OutOfBoundsBehind(GameObject goLevel)
+	{
+		GameObject go = new GameObject("OutOfBounds");
+		go.tag = LevelManager.k_sOutOfBoundsTag;
+		go.transform.position = k_vOutOfBounds;
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(40.0f, 10.0f, 40.0f);
+	}
+
 	[Fact]
 	public void Level_WaitsForTapThenSuccessSavesScoreUnlocksAndContinues()
 	{
@@ -80,11 +92,9 @@ public class LevelFlowTests
 
 			Kill(Felon());
 			Assert.True(End(world));
-			int nTime = (int)(LevelManager.PlayTime * 100);
 			Assert.True(World.Shows("Mission complete!"), Engine.DrawnText());
-			Assert.Equal(nTime, EncryptedPlayerPrefs.GetInt("Mission01_RecordTime", -1));
-			Assert.Equal(LevelManager.Get.CalcLevelScore().m_nRating, EncryptedPlayerPrefs.GetInt("Mission01_HighScore", -1));
-			Assert.Equal(7, GameManager.Get.GetLevelHighScore(0));
+			Assert.Equal((int)(LevelManager.PlayTime * 100), EncryptedPlayerPrefs.GetInt("Mission01_RecordTime", -1));
+			Assert.Equal(7, EncryptedPlayerPrefs.GetInt("Mission01_HighScore", -1));
 			Assert.False(GameManager.Get.IsLevelLocked(2));
 			Assert.Equal(1, EncryptedPlayerPrefs.GetInt("Mission03_Unlocked", 0));
 
@@ -98,17 +108,6 @@ public class LevelFlowTests
 		}
 	}
 
-	// An area the player must not stay in, around the start.
-	static void OutOfBoundsAtStart(GameObject goLevel)
-	{
-		GameObject go = new GameObject("OutOfBounds");
-		go.tag = LevelManager.k_sOutOfBoundsTag;
-		go.transform.position = Scenes.k_vPlayerStart;
-		BoxCollider box = go.AddComponent<BoxCollider>();
-		box.isTrigger = true;
-		box.size = new Vector3(40.0f, 10.0f, 40.0f);
-	}
-
 	[Theory]
 	[InlineData(false, "Your car is wrecked!")]
 	[InlineData(true, "You left the area!")]
@@ -116,12 +115,18 @@ public class LevelFlowTests
 	{
 		using (World world = new World())
 		{
-			Play(world, 0, bOutOfBounds ? OutOfBoundsAtStart : null);
-			if (!bOutOfBounds)
+			Play(world, 0, bOutOfBounds ? OutOfBoundsBehind : null);
+			if (bOutOfBounds)
+			{
+				LevelManager.GetPlayer1().transform.position = k_vOutOfBounds;
+			}
+			else
 			{
 				Kill(LevelManager.GetPlayer1());
 			}
 			Assert.False(End(world));
+			// Out of bounds for 3 s of play.
+			Assert.Equal(bOutOfBounds, LevelManager.PlayTime > 3.0f);
 			Assert.True(World.Shows(sReason), Engine.DrawnText());
 			Assert.Equal(0.0f, Time.timeScale);
 			Assert.Equal(1, EncryptedPlayerPrefs.GetInt("Mission01_Attempts", 0));
@@ -282,9 +287,12 @@ public class LevelFlowTests
 	{
 		using (World world = new World())
 		{
-			Play(world, 0, OutOfBoundsAtStart);
-			Engine.Frames(120);
-			LevelManager.GetPlayer1().transform.position = new Vector3(0.0f, 0.25f, -60.0f);
+			Play(world, 0, OutOfBoundsBehind);
+			LevelManager.GetPlayer1().transform.position = k_vOutOfBounds;
+			Engine.Frames(150);
+			LevelManager.GetPlayer1().transform.position = Scenes.k_vPlayerStart;
+			Engine.Frames(1);
+			LevelManager.GetPlayer1().transform.position = k_vOutOfBounds;
 			Engine.Frames(150);
 			Assert.True(LevelManager.Get.CanScore());
 		}

@@ -60,19 +60,15 @@ public class PropsEffectsTests
 	// A pursuit level with the player's car, played.
 	private static GameObject Pursuit(World world, GameObject goCar, Action<GameObject> extras = null)
 	{
-		Engine.RegisterResource(Scenes.k_asCarPrefabs[0], goCar);
+		if (goCar != null)
+		{
+			Engine.RegisterResource(Scenes.k_asCarPrefabs[0], goCar);
+		}
 		TutorialCameraTests.PlayLevel(world, GameManager.ELevelType.k_ePursuit, extras);
 		world.RunUntil(() => LevelManager.State == LevelManager.ELevelState.k_eWaitToPlay, 60);
 		Engine.Key(KeyCode.S);
 		world.RunUntil(() => LevelManager.State == LevelManager.ELevelState.k_ePlaying, 10);
 		return LevelManager.GetPlayer1();
-	}
-
-	// A ram sends the car ahead, towards the felon.
-	private static void Ram()
-	{
-		Engine.Key(KeyCode.Space);
-		Engine.Frames(2);
 	}
 
 	private static AudioSource Siren(GameObject goCar)
@@ -114,7 +110,7 @@ public class PropsEffectsTests
 			};
 			TutorialCameraTests.PlayTutorial(world, course, go => new Tutorial.TutorialState[] { TutorialCameraTests.Lesson("WAIT", Tutorial.ESuccessState.k_eTime, 3.0f) });
 			World.Tap(200.0f, 400.0f);
-			Ram();
+			TutorialCameraTests.Ram();
 			Engine.Frames(60);
 
 			Assert.False(goProp.activeSelf);
@@ -143,7 +139,7 @@ public class PropsEffectsTests
 			Joint joint = goBumper.GetComponent<Joint>();
 			Assert.True(float.IsPositiveInfinity(joint.breakForce) && !goBumper.GetComponent<Collider>().enabled);
 
-			Ram();
+			TutorialCameraTests.Ram();
 			world.RunUntil(() => Body(goCar).sharedMaterial.name == "Flash", 60);
 			Engine.Frames(10);
 			Assert.Equal("CruiserSkin", Body(goCar).sharedMaterial.name);
@@ -173,7 +169,7 @@ public class PropsEffectsTests
 				go.GetComponent<LevelManager>().m_darkCarShader = Shader.Find("DarkCar");
 				Box("Wall", 16.0f, new Vector3(10.0f, 2.0f, 1.0f), false);
 			});
-			Ram();
+			TutorialCameraTests.Ram();
 			world.RunUntil(() => goCar.GetComponent<CarPhysics>().GetHealth() == 0, 60);
 			Engine.Frames(30);
 			Assert.True(LevelManager.Get.IsGameOver());
@@ -193,14 +189,13 @@ public class PropsEffectsTests
 			Transform tShadow = Part(goCar, "Shadow").transform;
 			Assert.True(Siren(goCar).isPlaying && Siren(goCar).clip.name == "Siren");
 
-			Rect rect = (Rect)typeof(IngameHUD).GetField("m_superCopSelectRect", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(LevelManager.Get.GetComponent<IngameHUD>());
-			World.Tap(rect.center.x, Screen.height - rect.center.y);
+			World.TapOn("HudSuperCopPlate.png");
 			Assert.Equal("CruiserSupercop", Body(goCar).sharedMaterial.name);
-			Ram();
+			TutorialCameraTests.Ram();
 			Engine.Frames(30);
 			Vector3 vCar = goCar.transform.position;
 			Assert.True(vCar.z > 5.0f);
-			Assert.True((tShadow.position - new Vector3(vCar.x, k_fRoadHeight + 0.05f, vCar.z)).magnitude < 0.01f, "shadow at " + tShadow.position + ", car at " + vCar);
+			TutorialCameraTests.AssertNear(new Vector3(vCar.x, k_fRoadHeight + 0.05f, vCar.z), tShadow.position, 0.01f);
 
 			Engine.Frames(8 * 60);
 			Assert.Equal("CruiserSkin", Body(goCar).sharedMaterial.name);
@@ -215,17 +210,17 @@ public class PropsEffectsTests
 	{
 		using (World world = new World())
 		{
-			GameObject goCar;
+			GameObject goCar = PlayerCar(0.0f);
 			if (eType == GameManager.ELevelType.k_eTutorial)
 			{
-				Engine.RegisterResource(Scenes.k_asCarPrefabs[0], PlayerCar(0.0f));
-				TutorialCameraTests.PlayTutorial(world, null, go => new Tutorial.TutorialState[] { TutorialCameraTests.Lesson("WAIT", Tutorial.ESuccessState.k_eTime, 100.0f) });
+				Engine.RegisterResource(Scenes.k_asCarPrefabs[0], goCar);
+				TutorialCameraTests.PlayTutorial(world, null, go => new Tutorial.TutorialState[] { TutorialCameraTests.Wait() });
 				World.Tap(200.0f, 400.0f);
 				goCar = LevelManager.GetPlayer1();
 			}
 			else
 			{
-				goCar = Pursuit(world, PlayerCar(0.0f));
+				goCar = Pursuit(world, goCar);
 			}
 			Assert.Equal(eType == GameManager.ELevelType.k_ePursuit, Siren(goCar).isPlaying);
 			Engine.Frames(6 * 60);
@@ -250,17 +245,14 @@ public class PropsEffectsTests
 			Engine.RegisterResource(Scenes.k_asCarPrefabs[0], PlayerCar(0.0f));
 			TutorialCameraTests.PlayTutorial(world, go => skidmarks = Box("Tarmac", 0.0f, new Vector3(60.0f, 1.0f, 60.0f), true).AddComponent<Skidmarks>(), go =>
 			{
-				Tutorial.TutorialState wait = TutorialCameraTests.Lesson("WAIT", Tutorial.ESuccessState.k_eTime, 100.0f);
-				GameObject goStart = new GameObject("Start");
-				goStart.transform.position = Scenes.k_vPlayerStart;
-				goStart.transform.rotation = Quaternion.Euler(0.0f, fYaw, 0.0f);
-				wait.m_startLocation = goStart;
+				Tutorial.TutorialState wait = TutorialCameraTests.Wait();
+				wait.m_startLocation = TutorialCameraTests.Spot("Start", Scenes.k_vPlayerStart, fYaw);
 				return new Tutorial.TutorialState[] { wait };
 			});
 			World.Tap(200.0f, 400.0f);
 			GameObject goCar = LevelManager.GetPlayer1();
 			Vector3[] avBefore = skidmarks.GetComponent<MeshFilter>().mesh.vertices;
-			Ram();
+			TutorialCameraTests.Ram();
 			Engine.Frames(10);
 			float fSkidVolume = goCar.GetComponentsInChildren<AudioSource>()[2].volume;
 			Engine.Frames(20);
@@ -275,5 +267,36 @@ public class PropsEffectsTests
 				Assert.True(Mathf.Abs(v.y - 0.02f) < 0.001f && v.z > -3.0f && v.z < vCar.z + 3.0f, "mark at " + v + ", car at " + vCar);
 			}
 		}
+	}
+
+	// Job 18: in a development build with the debug option on, the HUD clock shows the frame rate (60 frames each
+	// second here); with it off, the level's time.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void DebugOptionPutsTheFrameRateOnTheHudClock(bool bDebugOption)
+	{
+		using (World world = new World())
+		{
+			Engine.SetDebugBuild(true);
+			Pursuit(world, null, go =>
+			{
+				GameManager.Get.IsDebugGUIOn = bDebugOption;
+				go.AddComponent<DebugGUI>();
+			});
+			Engine.Frames(2 * 60);
+			float fExpected = bDebugOption ? 60.0f : LevelManager.PlayTime;
+			Assert.True(Mathf.Abs(Clock() - fExpected) < 0.1f, "clock " + Clock() + ", expected " + fExpected);
+		}
+	}
+
+	// The HUD clock as drawn, in seconds: the digits around its two colons (mm:ss:hh).
+	private static float Clock()
+	{
+		string[] asLabels = Engine.Drawn.Where(c => c.m_sKind == "Label").Select(c => c.m_sText).ToArray();
+		int n = Array.IndexOf(asLabels, ":");
+		Assert.True(n >= 2 && asLabels[n + 3] == ":", Engine.DrawnText());
+		string s = string.Concat(asLabels.Skip(n - 2).Take(8));
+		return int.Parse(s.Substring(0, 2)) * 60 + int.Parse(s.Substring(3, 2)) + int.Parse(s.Substring(6, 2)) * 0.01f;
 	}
 }

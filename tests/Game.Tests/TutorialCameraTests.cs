@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -22,23 +23,20 @@ public class TutorialCameraTests
 	}
 
 	// A tutorial level with these lessons; the first tap starts play.
-	internal static Tutorial PlayTutorial(World world, Action<GameObject> extras, Func<GameObject, Tutorial.TutorialState[]> lessons)
+	internal static void PlayTutorial(World world, Action<GameObject> extras, Func<GameObject, Tutorial.TutorialState[]> lessons)
 	{
-		Tutorial tutorial = null;
 		PlayLevel(world, GameManager.ELevelType.k_eTutorial, go =>
 		{
 			if (extras != null)
 			{
 				extras(go);
 			}
-			tutorial = go.AddComponent<Tutorial>();
-			tutorial.m_tutorialStates = lessons(go);
+			go.AddComponent<Tutorial>().m_tutorialStates = lessons(go);
 		});
 		world.RunUntil(() => LevelManager.State == LevelManager.ELevelState.k_eWaitToPlay, 60);
-		return tutorial;
 	}
 
-	// A lesson that shows its text until eSuccess; the car neither drives nor steers by itself.
+	// A lesson that shows its text until eSuccess; the controls neither drive nor steer the car.
 	internal static Tutorial.TutorialState Lesson(string sText, Tutorial.ESuccessState eSuccess, float fValue = 0.0f)
 	{
 		Tutorial.TutorialState state = new Tutorial.TutorialState();
@@ -57,7 +55,13 @@ public class TutorialCameraTests
 		return state;
 	}
 
-	private static GameObject Spot(string sName, Vector3 vPosition, float fYaw = 0.0f)
+	// A lesson that lasts longer than any test.
+	internal static Tutorial.TutorialState Wait()
+	{
+		return Lesson("WAIT", Tutorial.ESuccessState.k_eTime, 100.0f);
+	}
+
+	internal static GameObject Spot(string sName, Vector3 vPosition, float fYaw = 0.0f)
 	{
 		GameObject go = new GameObject(sName);
 		go.transform.position = vPosition;
@@ -98,18 +102,20 @@ public class TutorialCameraTests
 		Engine.Frames(3);
 	}
 
-	private static void Ram()
+	// A ram (on the keyboard) sends the car ahead, towards the felon when it is in reach.
+	internal static void Ram()
 	{
 		Engine.Key(KeyCode.Space);
 		Engine.Frames(2);
 	}
 
-	private static void AssertNear(Vector3 vExpected, Vector3 vActual, float fTolerance)
+	internal static void AssertNear(Vector3 vExpected, Vector3 vActual, float fTolerance)
 	{
 		Assert.True((vExpected - vActual).magnitude <= fTolerance, "expected " + vExpected + ", was " + vActual);
 	}
 
-	// Job 13.
+	// Job 13: two-way steering on the guide's ring, then a ram, then a checkpoint reached, each passes its lesson; the
+	// last ends the level in success and the level counts as completed.
 	[Fact]
 	public void TutorialLessonsAdvanceOnSteeringRammingAndCheckpointsAndTheLastEndsTheLevelInSuccess()
 	{
@@ -139,7 +145,8 @@ public class TutorialCameraTests
 		}
 	}
 
-	// Job 14.
+	// Job 14: the intro puts its actors (and the camera) on their locators; once it is over and play starts, the camera
+	// follows the player's car again.
 	[Fact]
 	public void IntroCutscenePlaysItsActorsAndHandsTheCameraBack()
 	{
@@ -286,14 +293,14 @@ public class TutorialCameraTests
 	{
 		using (World world = new World())
 		{
-			PlayTutorial(world, null, go => new Tutorial.TutorialState[] { Lesson("WAIT", Tutorial.ESuccessState.k_eTime, 100.0f) });
+			PlayTutorial(world, null, go => new Tutorial.TutorialState[] { Wait() });
 			World.Tap(200.0f, 400.0f);
 			Transform tCar = LevelManager.GetPlayer1().transform;
 			SmoothFollowTarget follower = new GameObject("Follower").AddComponent<SmoothFollowTarget>();
 			follower.m_vTargetPos = tCar;
 			follower.UseSmoothing = bSmoothing;
 			follower.Offset = new Vector3(0.0f, 10.0f, -10.0f);
-			System.Collections.Generic.List<Vector3> lvCar = new System.Collections.Generic.List<Vector3>();
+			List<Vector3> lvCar = new List<Vector3>();
 			for (int i = 0; i < 30; ++i)
 			{
 				if (i == 10)
