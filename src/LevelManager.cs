@@ -2644,7 +2644,7 @@ public class LevelManager : MonoBehaviour
 
             if (GameManager.Get.CurrentLevelType != GameManager.ELevelType.k_eTutorial)
             {
-                GameManager.Get.ConsumeConsumables(GameManager.EConsumableType.k_eStunner);
+                GameManager.Get.ConsumeConsumables(GameManager.EConsumableType.k_eStunner, false);
             }
 
             return true;

@@ -15,7 +15,7 @@ public class ModeTests
 		Engine.Frames(2);
 	}
 
-	// The player ends this way; true for success.
+	// Runs to the level's end page, which must show sPage; true for success.
 	static bool Ends(World world, string sPage)
 	{
 		bool bSuccess = LevelFlowTests.End(world);
@@ -66,12 +66,12 @@ public class ModeTests
 	{
 		using (World world = new World())
 		{
-			GameObject[] aoCheckpoints = Checkpoints(50.0f, 100.0f, 150.0f);
+			GameObject[] aoCheckpoints = null;
 			EscapeMode escape = null;
 			LevelFlowTests.Play(world, 1, go =>
 			{
 				escape = go.GetComponent<EscapeMode>();
-				escape.m_oCheckpoints = aoCheckpoints;
+				escape.m_oCheckpoints = aoCheckpoints = Checkpoints(50.0f, 100.0f, 150.0f);
 				escape.m_fCheckpointTimes = new float[] { 10.0f, 20.0f };
 				escape.m_fTimeLimit = 30.0f;
 			});
@@ -97,6 +97,35 @@ public class ModeTests
 			MoveTo(goPlayer, aoCheckpoints[2].transform.position);
 			Assert.True(Ends(world, "You made it!"));
 			Assert.Equal(60.0f, escape.m_fTimeLimit);
+		}
+	}
+
+	// In any order: all are targets at once, each adds its own time, and the last of them ends the level.
+	[Fact]
+	public void Escape_AnyOrderCheckpointsEachAddTheirTime()
+	{
+		using (World world = new World())
+		{
+			GameObject[] aoCheckpoints = null;
+			EscapeMode escape = null;
+			LevelFlowTests.Play(world, 1, go =>
+			{
+				escape = go.GetComponent<EscapeMode>();
+				escape.m_oCheckpoints = aoCheckpoints = Checkpoints(50.0f, 100.0f, 150.0f);
+				escape.m_fCheckpointTimes = new float[] { 10.0f, 20.0f, 5.0f };
+				escape.m_fTimeLimit = 30.0f;
+				escape.m_bAnyCheckpointOrder = true;
+			});
+			GameObject goPlayer = LevelManager.GetPlayer1();
+			Assert.Equal(aoCheckpoints, LevelManager.GetAllTargets());
+			MoveTo(goPlayer, aoCheckpoints[2].transform.position);
+			Assert.Equal(35.0f, escape.m_fTimeLimit);
+			MoveTo(goPlayer, aoCheckpoints[0].transform.position);
+			Assert.Equal(45.0f, escape.m_fTimeLimit);
+			Assert.True(LevelManager.Get.CanScore());
+			MoveTo(goPlayer, aoCheckpoints[1].transform.position);
+			Assert.Equal(65.0f, escape.m_fTimeLimit);
+			Assert.True(Ends(world, "You made it!"));
 		}
 	}
 
