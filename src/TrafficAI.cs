@@ -241,9 +241,9 @@ public class TrafficAI : MonoBehaviour
 				return;
 			}
 
-            // Comparing to this (the TrafficAI) is what the code checks for a turn-around. Only
-            // the direction flips, and the car stays on the same section.
-            if (Next == this) // turn around
+            // The current section comes back when the road goes no further this way: only the
+            // direction flips, and the car stays on the same section.
+            if (Next == m_currRoadAISection) // turn around
             {
                 m_bDrivePositive = !m_bDrivePositive;
                 return;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -81,8 +82,26 @@ public class AiTests
 		}
 	}
 
-	// A car chasing the player drives to it and stops there; with a wall (collision layer 10) hiding the player it
-	// takes the road network round by its junctions until it sees the player again.
+	// A car 95 m from the player that chases it and stops when it gets there, waiting first until the player is
+	// within fWait of it.
+	private static GameObject Chaser(GameObject goPlayer, float fWait)
+	{
+		GameObject goChaser = Car("Chaser", new Vector3(24.0f, 0.25f, -92.0f), true);
+		ChaseAI chase = goChaser.AddComponent<ChaseAI>();
+		chase.m_tTarget = goPlayer.transform;
+		chase.m_bStopWhenReachTarget = true;
+		if (fWait > 0.0f)
+		{
+			chase.m_fWaitForTargetProximity = fWait;
+			chase.m_fStartEngineTime = 1.0f;
+		}
+		goChaser.SetActive(true);
+		return goChaser;
+	}
+
+	// A car chasing the player drives to it and stops there. With a wall (collision layer 10) hiding the player it
+	// goes by the road network instead, junction to junction by the routes worked out for them, until it sees the
+	// player again.
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
@@ -90,35 +109,57 @@ public class AiTests
 	{
 		using (World world = new World())
 		{
+			Vector3[] avJunctions = { new Vector3(30.0f, 0.0f, -90.0f), new Vector3(30.0f, 0.0f, -45.0f), new Vector3(30.0f, 0.0f, 0.0f) };
 			Action<GameObject> addWall = go =>
 			{
 				GameObject goWall = new GameObject("Wall");
 				goWall.layer = 10;
-				goWall.transform.position = new Vector3(-12.5f, 1.0f, -30.0f);
-				goWall.AddComponent<BoxCollider>().size = new Vector3(55.0f, 4.0f, 2.0f);
-				Road(30.0f, -30.0f, 44.0f);
-				Junction(30.0f, -60.0f);
-				Junction(30.0f, 0.0f);
+				goWall.transform.position = new Vector3(-7.0f, 1.0f, -30.0f);
+				goWall.AddComponent<BoxCollider>().size = new Vector3(66.0f, 4.0f, 2.0f);
+				Road(30.0f, -67.5f, 29.0f);
+				Road(30.0f, -22.5f, 29.0f);
+				foreach (Vector3 v in avJunctions)
+				{
+					Junction(v.x, v.z);
+				}
 				Traffic();
 			};
 			GameObject goPlayer = DrivingTests.Play(world, GameManager.EControlType.kDPad, false, bWall ? addWall : null);
-			GameObject goChaser = Car("Chaser", new Vector3(20.0f, 0.25f, -60.0f), true);
-			ChaseAI chase = goChaser.AddComponent<ChaseAI>();
-			chase.m_tTarget = goPlayer.transform;
-			chase.m_bStopWhenReachTarget = true;
-			goChaser.SetActive(true);
-			NavigateAI navigate = goChaser.GetComponent<NavigateAI>();
+			GameObject goChaser = Chaser(goPlayer, 0.0f);
 			DriveAI drive = goChaser.GetComponent<DriveAI>();
 			bool bDriven = false;
-			bool bByJunction = false;
+			List<Vector3> lvVia = new List<Vector3>();
 			world.RunUntil(() =>
 			{
-				bByJunction |= navigate.NavState == NavigateAI.ENavState.k_eDriveToJunction;
+				if (Array.IndexOf(avJunctions, drive.m_vDrivePoint) >= 0 && (lvVia.Count == 0 || lvVia[lvVia.Count - 1] != drive.m_vDrivePoint))
+				{
+					lvVia.Add(drive.m_vDrivePoint);
+				}
 				bDriven |= drive.DriveState == DriveAI.EDriveState.k_eDriveToPoint;
 				return bDriven && drive.DriveState == DriveAI.EDriveState.k_eNone;
-			}, 480);
+			}, 600);
 			Assert.True((goChaser.transform.position - goPlayer.transform.position).magnitude < 12.0f, "chaser stopped at " + goChaser.transform.position);
-			Assert.Equal(bWall, bByJunction);
+			Assert.Equal(bWall ? avJunctions : new Vector3[0], lvVia);
+		}
+	}
+
+	// A chaser told to wait for its target stays put while the player is farther than that, and starts its engine a
+	// second after the player comes near.
+	[Fact]
+	public void AChaserWaitsForItsTargetToComeNear()
+	{
+		using (World world = new World())
+		{
+			GameObject goPlayer = DrivingTests.Play(world, GameManager.EControlType.kDPad);
+			GameObject goChaser = Chaser(goPlayer, 50.0f);
+			DriveAI drive = goChaser.GetComponent<DriveAI>();
+			Engine.Frames(120);
+			Assert.Equal(DriveAI.EDriveState.k_eNone, drive.DriveState);
+			goPlayer.transform.position = new Vector3(24.0f, 0.25f, -50.0f);
+			Engine.Frames(45);
+			Assert.Equal(DriveAI.EDriveState.k_eNone, drive.DriveState);
+			Engine.Frames(30);
+			Assert.Equal(DriveAI.EDriveState.k_eDriveToPoint, drive.DriveState);
 		}
 	}
 
@@ -181,10 +222,10 @@ public class HudTests
 		return Engine.Drawn.Where(c => c.m_sKind == "Label" && c.m_sText.All(char.IsDigit)).OrderBy(c => (c.m_rect.center - v).sqrMagnitude).First().m_sText;
 	}
 
-	// The clock reads the time played and the counters the consumables in stock. The player drives into the felon,
-	// parked facing it, after 3 s of play (the bar comes up for a change 3 s after the last one, here the start's):
-	// the health bar comes up over the player's car, showing the health left. An insta-ram into the felon takes it down, which the bulletin board
-	// announces while the insta-ram count drops.
+	// The clock reads the time played, the counters the consumables in stock. The player drives into the felon, parked
+	// facing it, after 3 s of play (a health change shows the bar 3 s after the last, here the start's): the health
+	// bar comes up over the player's car with the health left. An insta-ram takes the felon down, which the bulletin
+	// board announces while the insta-ram count drops. Bulletin and bar go 3 s (of game time) later.
 	[Fact]
 	public void TheHudFollowsTheChase()
 	{
@@ -194,8 +235,9 @@ public class HudTests
 			Engine.Frames(210);
 			int nTime = (int)(LevelManager.PlayTime * 100.0f);
 			Assert.Equal(string.Format("{0:00}:{1:00}:{2:00}", nTime / 6000, nTime / 100 % 60, nTime % 100), Clock());
-			Assert.Equal("1", Count("HudInstaramCounter.png"));
-			Assert.Equal("1", Count("HudSuperCopCounterPlate.png"));
+			int nInstaRams = LevelManager.Get.InstaRamsAvailable;
+			Assert.Equal(nInstaRams.ToString(), Count("HudInstaramCounter.png"));
+			Assert.Equal(LevelManager.Get.SuperCopsAvailable.ToString(), Count("HudSuperCopCounterPlate.png"));
 			Assert.Empty(Drawn("HudHealthBarBckgrnd.png"));
 
 			RammingTests.Park(goCar, 12.0f, 180.0f).GetComponent<DriveAI>().ChangeDriveState(DriveAI.EDriveState.k_eStatic);
@@ -215,7 +257,8 @@ public class HudTests
 			Engine.Frames(20);
 			Assert.Single(Drawn("HudBulletinPlateGood.png"));
 			World.Find("FELON TAKEDOWN!");
-			Assert.Equal("0", Count("HudInstaramCounter.png"));
+			Assert.Equal((nInstaRams - 1).ToString(), Count("HudInstaramCounter.png"));
+			world.RunUntil(() => !World.Shows("FELON TAKEDOWN!") && Drawn("HudHealthBarBckgrnd.png").Length == 0, 900);
 		}
 	}
 

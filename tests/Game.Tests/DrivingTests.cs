@@ -8,7 +8,7 @@ using Xunit;
 public class DrivingTests
 {
 	// A pursuit level, started from the title screen with the options' control scheme and hand (and what addToLevel
-	// builds in the level scene), at its first frame of play. Answers the player's car.
+	// builds in the level scene), at its first frame of play (a key ends the wait for the player). Answers the car.
 	internal static GameObject Play(World world, GameManager.EControlType eControls = GameManager.EControlType.kPush, bool bLeftHanded = false, Action<GameObject> addToLevel = null)
 	{
 		world.ToTitle();
@@ -128,7 +128,8 @@ public class DrivingTests
 }
 
 // Issue 11 job 8, ramming: the ram button throws the player's car at the nearest felon ahead; pressed again while the
-// ram recharges, it spends an insta-ram from stock.
+// ram recharges, it spends an insta-ram from stock. Played with the D-pad, which leaves the taps on the meter alone
+// (Push would take them for pushes and steer).
 public class RammingTests
 {
 	// The felon stopped fDist ahead of the player's car (behind it when negative), turned by fYaw from its heading.
@@ -161,7 +162,8 @@ public class RammingTests
 	}
 
 	// A ram, or an insta-ram, into the felon's side damages it and takes it down; one that takes its last health
-	// wrecks it, which counts as a kill as well. Only the insta-ram spends stock.
+	// wrecks it, which counts as a kill as well and whose bulletin pushes in at once over the takedown's. Only the
+	// insta-ram spends stock.
 	[Theory]
 	[InlineData(false, 100)]
 	[InlineData(true, 100)]
@@ -193,6 +195,7 @@ public class RammingTests
 			Assert.Equal(nHealth > 10 ? 0 : 1, score.m_nFelonKills);
 			Assert.Equal(nHealth > 10, LevelManager.Get.IsAlive(goFelon));
 			Assert.Equal(bInstaRam ? nStock - 1 : nStock, LevelManager.Get.InstaRamsAvailable);
+			World.Find(nHealth > 10 ? "FELON TAKEDOWN!" : "FELON WRECKED!");
 		}
 	}
 
