@@ -48,7 +48,7 @@ public static class EncryptedPlayerPrefs
 
 	private static string Check(string sName, string sValue)
 	{
-		string sKey = keys[sName.Length % keys.Length];
+		string sKey = keys[(sName ?? string.Empty).Length % keys.Length];
 		return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(sValue + sKey)));
 	}
 }

@@ -466,7 +466,7 @@ public class Tutorial : MonoBehaviour
 		// A health of 0 or less keeps the player's current health.
 		if(m_currentState.m_nPlayerHealth > 0)
 		{
-			m_carPhysics.SetHealth(m_currentState.m_nPlayerHealth, true);
+			m_carPhysics.SetHealth(m_currentState.m_nPlayerHealth, m_bAlwaysDisplayHealth);
 		}
 		m_carPhysics.m_bImmortal = m_currentState.m_bImmortal;
 

@@ -167,15 +167,16 @@ namespace UnityEngine
 			File.WriteAllText(FilePath, sb.ToString());
 		}
 
+		// A null key is the empty one, as the engine's native side takes it.
 		private static void Set(string sKey, object value)
 		{
-			Prefs[sKey] = value;
+			Prefs[sKey ?? string.Empty] = value;
 			Save();
 		}
 
 		private static T Get<T>(string sKey, T defaultValue)
 		{
-			return Prefs.TryGetValue(sKey, out object o) && o is T t ? t : defaultValue;
+			return Prefs.TryGetValue(sKey ?? string.Empty, out object o) && o is T t ? t : defaultValue;
 		}
 
 		public static void SetInt(string sKey, int nValue) { Set(sKey, nValue); }
@@ -184,11 +185,11 @@ namespace UnityEngine
 		public static int GetInt(string sKey, int nDefault = 0) { return Get(sKey, nDefault); }
 		public static float GetFloat(string sKey, float fDefault = 0f) { return Get(sKey, fDefault); }
 		public static string GetString(string sKey, string sDefault = "") { return Get(sKey, sDefault); }
-		public static bool HasKey(string sKey) { return Prefs.ContainsKey(sKey); }
+		public static bool HasKey(string sKey) { return Prefs.ContainsKey(sKey ?? string.Empty); }
 
 		public static void DeleteKey(string sKey)
 		{
-			if (Prefs.Remove(sKey))
+			if (Prefs.Remove(sKey ?? string.Empty))
 			{
 				Save();
 			}

@@ -95,6 +95,24 @@ public class AppTests
 		}
 	}
 
+	// Stars enough to unlock a later level, read back at the next start: the level list is set up whole.
+	[Fact]
+	public void StarsThatUnlockALaterLevelAreReadBackAtTheNextStart()
+	{
+		using (World world = new World())
+		{
+			world.ToTitle();
+			Assert.True(GameManager.Get.IsLevelLocked(Scenes.k_nLockedLevel));
+			GameManager.Get.LevelComplete(0, new LevelManager.ScoreRecord { m_nTime = 4500, m_nRating = 2 * Scenes.k_nLockedLevelPoints });
+
+			world.Restart();
+			world.ToTitle();
+			Assert.Empty(World.Errors());
+			Assert.False(GameManager.Get.IsLevelLocked(Scenes.k_nLockedLevel));
+			Assert.Equal(1, GameManager.Get.NextLevelIndex);
+		}
+	}
+
 	// A save whose value was edited (its check kept) or that has no check at all reads as its default.
 	[Theory]
 	[InlineData("7|{0}")]
