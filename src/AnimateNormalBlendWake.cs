@@ -30,12 +30,10 @@ public class AnimateNormalBlendWake : MonoBehaviour
 	
 	void Update ()
 	{
-		// Time.time grows each frame, so the added offset grows too and scrolling speeds up over
-		// time rather than moving at a fixed rate.
-		setVectorA.x += 0.05f * (Time.time * bumpOffsetASpeed.x);
-		setVectorA.y += 0.05f * (Time.time * bumpOffsetASpeed.y);
-		setVectorA.z += 0.05f * (Time.time * bumpOffsetBSpeed.x);
-		setVectorA.w += 0.05f * (Time.time * bumpOffsetBSpeed.y);
+		setVectorA.x += 0.05f * (Time.deltaTime * bumpOffsetASpeed.x);
+		setVectorA.y += 0.05f * (Time.deltaTime * bumpOffsetASpeed.y);
+		setVectorA.z += 0.05f * (Time.deltaTime * bumpOffsetBSpeed.x);
+		setVectorA.w += 0.05f * (Time.deltaTime * bumpOffsetBSpeed.y);
 	    materialToAnimate.SetVector("_Scroll", setVectorA);
 	}
 }

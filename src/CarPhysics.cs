@@ -1281,7 +1281,7 @@ public class CarPhysics : MonoBehaviour
 				}
 			}
 
-            m_rigidbody.AddForce(m_vRelativeVelocity * m_rigidbody.mass * k_fRecoilForceScale, ForceMode.Impulse);
+            m_rigidbody.AddForce(vRelativeVelocity * m_rigidbody.mass * k_fRecoilForceScale, ForceMode.Impulse);
 
 			if (m_carVFX != null)
 			{
