@@ -421,7 +421,9 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					Type tf = f.FieldType;
+#pragma warning disable SYSLIB0050 // [NonSerialized] is the engine serializer's own rule
 					if ((f.IsPublic || IsEngine(t)) && !f.IsNotSerialized && !f.IsInitOnly
+#pragma warning restore SYSLIB0050
 						&& (tf.IsValueType || tf == typeof(string) || typeof(Object).IsAssignableFrom(tf) || tf.IsArray || IsList(tf) || IsSerializableClass(tf)))
 					{
 						yield return f;
