@@ -247,8 +247,8 @@ public class CarSound : MonoBehaviour
 
         // Bumping any pick at or above the current mode skips the current mode, so the siren never
         // re-picks the mode it is in. Example: current Slow (2), pick 2 becomes 3 (Pips), pick 1
-        // stays Fast.
-        if (eNewMode >= (int)m_eSirenMode)
+        // stays Fast. Off is not among the picks, so nothing is skipped from Off.
+        if (m_eSirenMode != ESirenMode.k_eOff && eNewMode >= (int)m_eSirenMode)
         {
             eNewMode++;
         }

@@ -233,6 +233,21 @@ public class PropsEffectsTests
 		}
 	}
 
+	// A siren that went quiet comes back fast once the car moves again.
+	[Fact]
+	public void SirenComesBackFastFromQuiet()
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = Pursuit(world, PlayerCar(0.0f));
+			Engine.Frames(12 * 60);
+			Assert.False(Siren(goCar).isPlaying);
+			TutorialCameraTests.Ram();
+			world.RunUntil(() => Siren(goCar).isPlaying, 120);
+			Assert.Equal("Siren", Siren(goCar).clip.name);
+		}
+	}
+
 	// A car sliding sideways over a skid surface leaves marks on it and skids aloud; one going straight does not.
 	[Theory]
 	[InlineData(45.0f, true)]
