@@ -385,9 +385,7 @@ public class TouchRamControl : MonoBehaviour
         {
             //Looks like we can do a regular ram.
             Vector3 vForce = transform.forward;
-            // With no target the car is pushed straight ahead at insta-ram strength; with a target
-            // it is pushed toward it at ram strength.
-            Vector3 vRamVector = vForce * m_fInstaRamStrength;
+            Vector3 vRamVector = vForce * m_fRamStrength;
 
             GameObject target = FindRamTarget();
             if (target != null)
