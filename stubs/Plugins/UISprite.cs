@@ -24,7 +24,14 @@ public class UISprite
 		position = new Vector3(nX, -nY, nDepth);
 		localScale = Vector3.one;
 		color = Color.white;
-		toolkit.Show(() => new Rect(position.x - (m_bCentred ? width * 0.5f : 0f), -position.y - (m_bCentred ? height * 0.5f : 0f), width, height), () => hidden || color.a <= 0f ? null : m_sImage, () => null);
+		toolkit.m_aDraws.Add(() =>
+		{
+			if (!hidden && color.a > 0f && m_sImage != null)
+			{
+				Rect rect = new Rect(position.x - (m_bCentred ? width * 0.5f : 0f), -position.y - (m_bCentred ? height * 0.5f : 0f), width, height);
+				GUI.DrawTexture(rect, (Texture)Resources.Load(m_sImage, typeof(Texture)));
+			}
+		});
 	}
 
 	public Vector3 position { get; set; }

@@ -73,7 +73,14 @@ public struct UITextInstance
 	{
 		State state = new State { m_font = font, m_sText = sText, m_fX = fX, m_fY = fY, m_fScale = fScale, m_fDepth = nDepth, m_color = color };
 		m_state = state;
-		font.m_toolkit.Show(() => { Vector2 vSize = font.sizeForText(state.m_sText ?? string.Empty, state.m_fScale); return new Rect(state.m_fX, state.m_fY, vSize.x, vSize.y); }, () => null, () => state.m_bHidden || state.m_color.a <= 0f ? null : state.m_sText);
+		font.m_toolkit.m_aDraws.Add(() =>
+		{
+			if (!state.m_bHidden && state.m_color.a > 0f && state.m_sText != null)
+			{
+				Vector2 vSize = font.sizeForText(state.m_sText, state.m_fScale);
+				GUI.Label(new Rect(state.m_fX, state.m_fY, vSize.x, vSize.y), state.m_sText);
+			}
+		});
 	}
 
 	public string text { get { return m_state?.m_sText; } set { m_state.m_sText = value; } }

@@ -87,10 +87,8 @@ public class UIToolkit : UISpriteManager
 	public string texturePackerConfigName;
 
 	private readonly List<UIAnimation> m_animations = new List<UIAnimation>();
-	// What the toolkit renders, each with its screen rect, image or text.
-	internal readonly List<Func<Rect>> m_aRects = new List<Func<Rect>>();
-	internal readonly List<Func<string>> m_aImages = new List<Func<string>>();
-	internal readonly List<Func<string>> m_aTexts = new List<Func<string>>();
+	// What the toolkit renders: each draws its sprite or text through the engine's GUI while it is visible.
+	internal readonly List<Action> m_aDraws = new List<Action>();
 
 	private void Awake()
 	{
@@ -111,25 +109,10 @@ public class UIToolkit : UISpriteManager
 	// instead (images as blank placeholders named after them), so that what GUI drew shows the HUD too.
 	private void OnGUI()
 	{
-		for (int i = 0; i < m_aRects.Count; ++i)
+		foreach (Action draw in m_aDraws)
 		{
-			string sText = m_aTexts[i]();
-			if (sText != null)
-			{
-				GUI.Label(m_aRects[i](), sText);
-			}
-			else if (m_aImages[i]() != null)
-			{
-				GUI.DrawTexture(m_aRects[i](), (Texture)Resources.Load(m_aImages[i](), typeof(Texture)));
-			}
+			draw();
 		}
-	}
-
-	internal void Show(Func<Rect> rect, Func<string> image, Func<string> text)
-	{
-		m_aRects.Add(rect);
-		m_aImages.Add(image);
-		m_aTexts.Add(text);
 	}
 
 	// The atlas is art that is not here: nothing to load.

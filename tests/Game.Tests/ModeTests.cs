@@ -61,20 +61,28 @@ public class ModeTests
 		}
 	}
 
+	// The escape level with three checkpoints ahead, these checkpoint times and 30 s on the clock, played.
+	private static EscapeMode PlayEscape(World world, bool bAnyOrder, params float[] afTimes)
+	{
+		EscapeMode escape = null;
+		LevelFlowTests.Play(world, 1, go =>
+		{
+			escape = go.GetComponent<EscapeMode>();
+			escape.m_oCheckpoints = Checkpoints(50.0f, 100.0f, 150.0f);
+			escape.m_fCheckpointTimes = afTimes;
+			escape.m_fTimeLimit = 30.0f;
+			escape.m_bAnyCheckpointOrder = bAnyOrder;
+		});
+		return escape;
+	}
+
 	[Fact]
 	public void Escape_CheckpointsAddTimeInOrder()
 	{
 		using (World world = new World())
 		{
-			GameObject[] aoCheckpoints = null;
-			EscapeMode escape = null;
-			LevelFlowTests.Play(world, 1, go =>
-			{
-				escape = go.GetComponent<EscapeMode>();
-				escape.m_oCheckpoints = aoCheckpoints = Checkpoints(50.0f, 100.0f, 150.0f);
-				escape.m_fCheckpointTimes = new float[] { 10.0f, 20.0f };
-				escape.m_fTimeLimit = 30.0f;
-			});
+			EscapeMode escape = PlayEscape(world, false, 10.0f, 20.0f);
+			GameObject[] aoCheckpoints = escape.m_oCheckpoints;
 			GameObject goPlayer = LevelManager.GetPlayer1();
 			Assert.Same(aoCheckpoints[0], LevelManager.GetAllTargets().Single());
 			Assert.False(aoCheckpoints[1].activeSelf);
@@ -106,16 +114,8 @@ public class ModeTests
 	{
 		using (World world = new World())
 		{
-			GameObject[] aoCheckpoints = null;
-			EscapeMode escape = null;
-			LevelFlowTests.Play(world, 1, go =>
-			{
-				escape = go.GetComponent<EscapeMode>();
-				escape.m_oCheckpoints = aoCheckpoints = Checkpoints(50.0f, 100.0f, 150.0f);
-				escape.m_fCheckpointTimes = new float[] { 10.0f, 20.0f, 5.0f };
-				escape.m_fTimeLimit = 30.0f;
-				escape.m_bAnyCheckpointOrder = true;
-			});
+			EscapeMode escape = PlayEscape(world, true, 10.0f, 20.0f, 5.0f);
+			GameObject[] aoCheckpoints = escape.m_oCheckpoints;
 			GameObject goPlayer = LevelManager.GetPlayer1();
 			Assert.Equal(aoCheckpoints, LevelManager.GetAllTargets());
 			MoveTo(goPlayer, aoCheckpoints[2].transform.position);
