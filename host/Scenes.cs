@@ -25,31 +25,36 @@ public static class Scenes
 	public const string k_sSkinName = "Stripes";
 	public const string k_sSplashFrame = "SplashFrame{0}";
 	public const string k_sInstaRamParticles = "InstaRamParticles";
+	public const string k_sSkidSmoke = "SkidSmoke";
 
 	public static readonly Vector3 k_vPlayerStart = new Vector3(0.0f, 0.25f, 0.0f);
 	public static readonly Vector3 k_vFelonStart = new Vector3(0.0f, 0.25f, 25.0f);
 	public static readonly Vector3 k_vCheckpoint = new Vector3(0.0f, 0.25f, 100.0f);
 
-	// A fresh start: the screen, the save folder, the expansion folder (made, with the main expansion file in it;
-	// empty means no external storage), the scene builders, then the boot scene.
-	public static void Start(string sSaveDir, string sObbDir, int nWidth = 1280, int nHeight = 720)
+	// A fresh start: the screen, the save folder, the expansion folder (empty means no external storage), a
+	// development build or not, the device's network, the scene builders, then the boot scene.
+	public static void Start(string sSaveDir, string sObbDir, int nWidth = 1280, int nHeight = 720, bool bDebugBuild = false, bool bInternet = false)
 	{
 		Engine.Reset();
 		g_levelExtras = null;
 		Engine.SetScreen(nWidth, nHeight);
 		Engine.SetPersistentDataPath(sSaveDir);
+		Engine.SetDebugBuild(bDebugBuild);
+		Engine.SetInternetReachable(bInternet);
 		GooglePlayDownloader.g_sExpansionFilePath = sObbDir;
-		if (!string.IsNullOrEmpty(sObbDir))
-		{
-			Directory.CreateDirectory(sObbDir);
-			string sFile = Path.Combine(sObbDir, k_sMainObbFile);
-			if (!File.Exists(sFile))
-			{
-				File.WriteAllBytes(sFile, new byte[1]);
-			}
-		}
 		RegisterAll();
 		Engine.LoadScene(k_sBootScene);
+	}
+
+	// The expansion folder as an install from the store leaves it, with the main expansion file.
+	public static void MakeObb(string sObbDir)
+	{
+		Directory.CreateDirectory(sObbDir);
+		string sFile = Path.Combine(sObbDir, k_sMainObbFile);
+		if (!File.Exists(sFile))
+		{
+			File.WriteAllBytes(sFile, new byte[1]);
+		}
 	}
 
 	public static void RegisterAll()
@@ -346,16 +351,24 @@ public static class Scenes
 		go.AddComponent<TouchDrawControl>();
 		go.AddComponent<TouchRamControl>();
 
-		GameObject goParticles = Resources.Load(k_sInstaRamParticles, typeof(GameObject)) as GameObject;
-		if (goParticles == null)
-		{
-			goParticles = new GameObject(k_sInstaRamParticles);
-			goParticles.SetActive(false);
-			goParticles.AddComponent<ParticleSystem>();
-			Engine.RegisterResource(k_sInstaRamParticles, goParticles);
-		}
 		vfx.m_instaRam.m_bUse = true;
-		vfx.m_instaRam.m_oPrefab = goParticles;
+		vfx.m_instaRam.m_oPrefab = EffectPrefab<ParticleSystem>(k_sInstaRamParticles);
+		vfx.m_skidSmoke.m_bUse = true;
+		vfx.m_skidSmoke.m_oPrefab = EffectPrefab<ParticleEmitter>(k_sSkidSmoke);
+		return go;
+	}
+
+	// A particle effect's prefab, registered once.
+	private static GameObject EffectPrefab<T>(string sName) where T : Component
+	{
+		GameObject go = Resources.Load(sName, typeof(GameObject)) as GameObject;
+		if (go == null)
+		{
+			go = new GameObject(sName);
+			go.SetActive(false);
+			go.AddComponent<T>();
+			Engine.RegisterResource(sName, go);
+		}
 		return go;
 	}
 

@@ -638,6 +638,7 @@ public class GUIManager : MonoBehaviour
 		Rect area = new Rect(fX * Screen.width, fY * Screen.height, fWidth * Screen.width, fHeight * Screen.height);
 		Vector2 vCell = new Vector2(area.width / k_nOptionColumns, area.height / nRows);
 
+		bool bControlsChanged = false;
 		int nCell = 0;
 		for(; nCell < nControls; ++nCell)
 		{
@@ -646,6 +647,7 @@ public class GUIManager : MonoBehaviour
 			if(DrawToggle(OptionCell(area, vCell, nCell), bOn, true, null, g_asControlNames[nCell], bOn ? g_sOn : g_sOff, false) && !bOn)
 			{
 				gameManager.ControlType = eControlType;
+				bControlsChanged = true;
 			}
 		}
 
@@ -653,11 +655,18 @@ public class GUIManager : MonoBehaviour
 		if(DrawToggle(OptionCell(area, vCell, nCell++), bValue, false, null, g_sLeftHanded, bValue ? g_sOn : g_sOff, false) != bValue)
 		{
 			gameManager.IsControlLeftHanded = !bValue;
+			bControlsChanged = true;
 		}
 		bValue = gameManager.IsDrawArrowOn;
 		if(DrawToggle(OptionCell(area, vCell, nCell++), bValue, false, null, g_sDrawArrow, bValue ? g_sOn : g_sOff, false) != bValue)
 		{
 			gameManager.IsDrawArrowOn = !bValue;
+			bControlsChanged = true;
+		}
+		// In a level (the pause menu) the player's car takes the changed controls at once.
+		if(bControlsChanged && LevelManager.Get != null)
+		{
+			LevelManager.Get.SetupPlayerControls();
 		}
 		bValue = gameManager.IsSoundOn;
 		if(DrawToggle(OptionCell(area, vCell, nCell++), bValue, false, null, g_sSound, bValue ? g_sOn : g_sOff, false) != bValue)

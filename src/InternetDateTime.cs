@@ -3,7 +3,8 @@ using System.Net.Http;
 using System.Threading.Tasks;
 
 // The current date and time from a time server: Refresh() asks it over HTTP on a background task and reads the
-// reply's Date header; Last is the local time last received, null until then or after a failure.
+// reply's Date header (first when the instance is made); Last is the local time last received, null until then or
+// after a failure.
 public class InternetDateTime
 {
 	private const string k_sServerUrlVariable = "TIME_SERVER_URL";
@@ -24,6 +25,7 @@ public class InternetDateTime
 			if (g_instance == null)
 			{
 				g_instance = new InternetDateTime();
+				g_instance.Refresh();
 			}
 			return g_instance;
 		}

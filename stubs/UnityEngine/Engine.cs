@@ -18,6 +18,7 @@ namespace UnityEngine
 		private static List<Load> g_lLoads = new List<Load>();
 		private static bool g_bInFrame;
 		private static bool g_bLoading;
+		private static HashSet<int> g_hFingersDown = new HashSet<int>();
 
 		public static List<string> ScenesLoaded { get; } = new List<string>();
 		public static List<string> Log { get; } = new List<string>();
@@ -38,6 +39,7 @@ namespace UnityEngine
 			ScenesLoaded.Clear();
 			Log.Clear();
 			Input.Reset();
+			g_hFingersDown.Clear();
 			Time.time = Time.deltaTime = Time.realtimeSinceStartup = g_fFixedTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
@@ -118,7 +120,7 @@ namespace UnityEngine
 			}
 		}
 
-		// One frame: input, fixed step and physics, Start/Update, coroutines, LateUpdate, OnGUI,
+		// One frame: input, fixed step and physics, Start/Update, coroutines, LateUpdate, OnRenderObject, OnGUI,
 		// then queued destroys and level loads.
 		// Each frame stands for this much real time: a 60 frames per second device.
 		private const float k_fFrameTime = 1f / 60f;
@@ -149,6 +151,11 @@ namespace UnityEngine
 				Scene.Broadcast("Update", null, true);
 				Scene.RunCoroutines();
 				Scene.Broadcast("LateUpdate", null, true);
+				// Sent after each camera renders the scene.
+				foreach (Camera camera in Live<Camera>())
+				{
+					Scene.Broadcast("OnRenderObject", null, true);
+				}
 				GUI.BeginFrame();
 				Scene.Broadcast("OnGUI", null, true);
 				GUI.EndFrame();
@@ -170,14 +177,21 @@ namespace UnityEngine
 		}
 
 		// Input: x, y in GUI coordinates (from the top-left), turned into the engine's.
+		// A tap is made by the first finger not held down.
 		public static void Tap(float x, float y)
 		{
-			TouchDown(0, x, y);
-			TouchUp(0);
+			int nFinger = 0;
+			while (g_hFingersDown.Contains(nFinger))
+			{
+				++nFinger;
+			}
+			TouchDown(nFinger, x, y);
+			TouchUp(nFinger);
 		}
 
 		public static void TouchDown(int nFinger, float x, float y)
 		{
+			g_hFingersDown.Add(nFinger);
 			Input.TouchDown(nFinger, new Vector2(x, Screen.height - y));
 		}
 
@@ -188,6 +202,7 @@ namespace UnityEngine
 
 		public static void TouchUp(int nFinger)
 		{
+			g_hFingersDown.Remove(nFinger);
 			Input.TouchUp(nFinger);
 		}
 

@@ -79,8 +79,9 @@ namespace UnityEngine
 			return bHit;
 		}
 
-		// One fixed step (the core calls it after FixedUpdate): integrate the bodies, then find the
-		// overlapping collider pairs, push solid ones apart and send the contact messages.
+		// One fixed step (the core calls it after FixedUpdate): integrate the bodies, find the overlapping
+		// collider pairs and push solid ones apart, hold jointed bodies (or break their joints), then send
+		// the contact messages.
 		internal static void Simulate(float fDeltaTime)
 		{
 			foreach (Rigidbody rb in Engine.Live<Rigidbody>())
@@ -157,6 +158,10 @@ namespace UnityEngine
 				}
 			}
 			g_contacts = contacts;
+			foreach (Joint joint in Engine.Live<Joint>())
+			{
+				joint.Hold(fDeltaTime);
+			}
 
 			foreach ((GameObject go, string sName, object arg) in messages)
 			{

@@ -127,8 +127,8 @@ public class PropsEffectsTests
 		}
 	}
 
-	// Job 16 and 17: a crash into scenery flashes the car's body and, at half health, frees its bumper; when the joint
-	// breaks (the engine sends OnJointBreak) the bumper comes off and is gone after its timeout.
+	// Job 16 and 17: a crash into scenery flashes the car's body and, at half health, frees its bumper; the crash's
+	// jolt breaks its joint, and the bumper comes off and is gone after its timeout.
 	[Fact]
 	public void CrashFlashesTheCarAndABreakablePartComesOffBelowItsHealth()
 	{
@@ -145,11 +145,8 @@ public class PropsEffectsTests
 			Assert.Equal("CruiserSkin", Body(goCar).sharedMaterial.name);
 			int nHealth = goCar.GetComponent<CarPhysics>().GetHealth();
 			Assert.True(nHealth > 0 && nHealth <= 50, "health " + nHealth);
-			Assert.Equal(0.6f, joint.breakForce, 3);
-			Assert.True(goBumper.GetComponent<Collider>().enabled && goBumper.transform.parent == goCar.transform);
-
-			goBumper.SendMessage("OnJointBreak", 1.0f);
-			Engine.Frames(2);
+			Assert.True(goBumper.GetComponent<JointController>().m_bBreakEnabled && goBumper.GetComponent<Collider>().enabled);
+			Assert.False(joint);
 			Assert.Null(goBumper.transform.parent);
 			Engine.Frames(9 * 60);
 			Assert.True(goBumper.activeSelf);

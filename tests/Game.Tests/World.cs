@@ -27,6 +27,10 @@ public sealed class World : IDisposable
 	{
 		ZalnoviaAnalytics.g_asEvents.Clear();
 		LocalNotifications.CancelAll();
+		if (m_sObbDir.Length > 0)
+		{
+			Scenes.MakeObb(m_sObbDir);
+		}
 		Scenes.Start(m_sSaveDir, m_sObbDir);
 	}
 
