@@ -71,9 +71,12 @@ public static class Scenes
 		Engine.RegisterResource(string.Format(k_sSplashFrame, 1), new Texture2D(64, 64) { name = string.Format(k_sSplashFrame, 1) });
 	}
 
+	// The boot screen with its loading and downloading icons (its text is laid out beside them).
 	public static void BuildBoot()
 	{
-		new GameObject("GoogleDownloadObb").AddComponent<GoogleDownloadObb>();
+		GoogleDownloadObb boot = new GameObject("GoogleDownloadObb").AddComponent<GoogleDownloadObb>();
+		boot.m_loadingTextures = new Texture2D[] { Resources.Load("GuiIconLoading", typeof(Texture2D)) as Texture2D };
+		boot.m_downloadingTextures = new Texture2D[] { Resources.Load("GuiIconDownloading", typeof(Texture2D)) as Texture2D };
 	}
 
 	// ---- front end ----
@@ -346,11 +349,15 @@ public static class Scenes
 		CarVFX vfx = go.AddComponent<CarVFX>();
 		go.AddComponent<HealthBar>();
 		go.AddComponent<ControlManager>();
-		go.AddComponent<TouchDPadControl>();
+		TouchDPadControl dpad = go.AddComponent<TouchDPadControl>();
 		go.AddComponent<TouchSliderBarControl>();
 		go.AddComponent<TouchDrawControl>();
 		go.AddComponent<TouchRamControl>();
 
+		dpad.m_dPadUpTexture = Tex("HudDPadUp");
+		dpad.m_dPadDownTexture = Tex("HudDPadDown");
+		dpad.m_dPadLeftTexture = Tex("HudDPadLeft");
+		dpad.m_dPadRightTexture = Tex("HudDPadRight");
 		vfx.m_instaRam.m_bUse = true;
 		vfx.m_instaRam.m_oPrefab = EffectPrefab<ParticleSystem>(k_sInstaRamParticles);
 		vfx.m_skidSmoke.m_bUse = true;

@@ -26,6 +26,13 @@ namespace UnityEngine
 				{
 					m_vHeldPosition = value.transform.InverseTransformPoint(transform.position);
 					m_qHeldRotation = Quaternion.Inverse(value.transform.rotation) * transform.rotation;
+					// The body moves with what it is connected to from the start.
+					Rigidbody rb = GetComponent<Rigidbody>();
+					if (rb != null)
+					{
+						rb.velocity = value.velocity + Vector3.Cross(value.angularVelocity, transform.position - value.transform.position);
+						rb.angularVelocity = value.angularVelocity;
+					}
 				}
 			}
 		}

@@ -88,6 +88,23 @@ public class DrivingTests
 		}
 	}
 
+	// Issue 15: the D-pad chosen in the pause menu's options drives the car once play resumes.
+	[Fact]
+	public void ControlsChosenInThePauseMenuDriveOnResume()
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = Play(world);
+			World.TapOn("HudPauseSilver.png");
+			World.TapOn("D-pad");
+			World.TapOn("Resume");
+			Assert.True(goCar.GetComponent<TouchDPadControl>().enabled);
+			Press(goCar, 1, "Down");
+			Engine.Frames(90);
+			AssertWent(goCar.transform.position, 0, -1, "Down after the pause menu");
+		}
+	}
+
 	// The joypad sits on the steering hand's side (mirrored for a left-handed player) and only a touch on its thumb
 	// grabs it; how far the thumb is pulled up sets the speed (the path's length against its full-throttle length).
 	[Theory]
@@ -196,6 +213,34 @@ public class RammingTests
 			Assert.Equal(nHealth > 10, LevelManager.Get.IsAlive(goFelon));
 			Assert.Equal(bInstaRam ? nStock - 1 : nStock, LevelManager.Get.InstaRamsAvailable);
 			World.Find(nHealth > 10 ? "FELON TAKEDOWN!" : "FELON WRECKED!");
+		}
+	}
+
+	// Issue 14: a finger held on the D-pad or the joypad keeps driving while another taps the ram button.
+	[Theory]
+	[InlineData(GameManager.EControlType.kDPad)]
+	[InlineData(GameManager.EControlType.kJoyPad)]
+	public void ARamTappedWhileAFingerDrivesRamsAndTheFingerDrivesOn(GameManager.EControlType eControls)
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = DrivingTests.Play(world, eControls);
+			if (eControls == GameManager.EControlType.kDPad)
+			{
+				DrivingTests.Press(goCar, 0, "Up");
+			}
+			else
+			{
+				Engine.TouchDown(0, 0.87f * Screen.width, 0.83f * Screen.height);
+				Engine.Frames(3);
+				Engine.TouchMove(0, 0.87f * Screen.width, 0.6f * Screen.height);
+			}
+			Engine.Frames(30);
+			GameObject goFelon = Park(goCar, 8.0f, 90.0f);
+			TapRamButton();
+			Engine.Frames(20);
+			Assert.True(goFelon.GetComponent<CarPhysics>().GetHealth() < 100, "felon health " + goFelon.GetComponent<CarPhysics>().GetHealth());
+			Assert.True(goCar.GetComponent<CarPhysics>().GetThrottle() > 0.0f);
 		}
 	}
 

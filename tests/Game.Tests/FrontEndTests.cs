@@ -162,6 +162,20 @@ public class FrontEndTests
 		}
 	}
 
+	// A development build draws the title's debug buttons over it; a release build does not.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void OnlyADevelopmentBuildShowsTheTitlesDebugButtons(bool bDebugBuild)
+	{
+		using (World world = new World(bDebugBuild: bDebugBuild))
+		{
+			world.ToTitle();
+			Assert.Equal(bDebugBuild, World.Shows("Unlock"));
+			Assert.Equal(bDebugBuild, World.Shows("Consumables"));
+		}
+	}
+
 	// Back on the title asks first: OK quits, Cancel closes the dialog and stays.
 	[Theory]
 	[InlineData("OK", true)]

@@ -110,16 +110,16 @@ public class GarageStoreTests
 		}
 	}
 
-	// A pending reward shows the reward panel, which leads to the store's Reward item; collecting it needs the network.
+	// A pending reward shows the reward panel, which leads to the store's Reward item; collecting it needs the device's
+	// network.
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
 	public void PendingRewardIsPaidOutThroughTheRewardItem(bool bOnline)
 	{
-		using (World world = new World())
+		using (World world = new World(bInternet: bOnline))
 		{
 			world.ToTitle();
-			Engine.SetInternetReachable(bOnline);
 			GameManager.Get.AddToNotificationAndDailyRewards(GameManager.EConsumableType.k_eSuperCop, 1);
 			World.TapOn("GuiBtnBigStartSelected");
 			World.TapOn("GuiRewardInterstitial");

@@ -140,7 +140,7 @@ public class LevelFlowTests
 		}
 	}
 
-	// Paused by the HUD's button, by the back key, or by the app going to the background.
+	// Paused by the HUD's button, by the back key, or by the app going to the background (and coming back).
 	[Theory]
 	[InlineData("Button")]
 	[InlineData("Key")]
@@ -162,6 +162,7 @@ public class LevelFlowTests
 			else
 			{
 				Engine.Pause(true);
+				Engine.Pause(false);
 				Engine.Frames(2);
 			}
 			Assert.True(LevelManager.IsPaused);

@@ -155,6 +155,25 @@ public class PropsEffectsTests
 		}
 	}
 
+	// Job 17: a part made free to break off (its health passed) while the car drives steadily stays on: nothing jolts
+	// its joint.
+	[Fact]
+	public void ABreakablePartStaysOnWhileTheCarDrivesSteadily()
+	{
+		using (World world = new World())
+		{
+			Engine.RegisterResource(Scenes.k_asCarPrefabs[0], PlayerCar(0.0f));
+			GameObject goCar = DrivingTests.Play(world, GameManager.EControlType.kDPad);
+			GameObject goBumper = Part(goCar, "Bumper");
+			DrivingTests.Press(goCar, 1, "Up");
+			Engine.Frames(60);
+			goCar.GetComponent<CarPhysics>().SetHealth(40);
+			Engine.Frames(60);
+			Assert.True(goBumper.GetComponent<JointController>().m_bBreakEnabled && goBumper.GetComponent<Joint>());
+			Assert.Equal(goCar.transform, goBumper.transform.parent);
+		}
+	}
+
 	// A wrecked car turns dark and its siren dies away, though the game is over.
 	[Fact]
 	public void WreckedCarGoesDarkAndItsSirenDies()
@@ -245,7 +264,8 @@ public class PropsEffectsTests
 		}
 	}
 
-	// A car sliding sideways over a skid surface leaves marks on it and skids aloud; one going straight does not.
+	// A car sliding sideways over a skid surface leaves marks on it, more each frame it slides (issue 15: the mesh is
+	// sent again each frame), and skids aloud with its smoke (issue 14: no error); one going straight does not.
 	[Theory]
 	[InlineData(45.0f, true)]
 	[InlineData(0.0f, false)]
@@ -264,14 +284,16 @@ public class PropsEffectsTests
 			World.Tap(200.0f, 400.0f);
 			GameObject goCar = LevelManager.GetPlayer1();
 			Vector3[] avBefore = skidmarks.GetComponent<MeshFilter>().mesh.vertices;
+			Func<Vector3[]> marks = () => skidmarks.GetComponent<MeshFilter>().mesh.vertices.Where((v, i) => v != avBefore[i]).ToArray();
 			TutorialCameraTests.Ram();
 			Engine.Frames(10);
 			float fSkidVolume = goCar.GetComponentsInChildren<AudioSource>()[2].volume;
+			int nMarksEarly = marks().Length;
 			Engine.Frames(20);
 
-			Vector3[] avAfter = skidmarks.GetComponent<MeshFilter>().mesh.vertices;
-			Vector3[] avMarks = avAfter.Where((v, i) => v != avBefore[i]).ToArray();
-			Assert.Equal(bSlides, avMarks.Length >= 4);
+			Vector3[] avMarks = marks();
+			Assert.Equal(bSlides, avMarks.Length > nMarksEarly && nMarksEarly >= 4);
+			Assert.Empty(World.Errors());
 			Assert.Equal(bSlides, fSkidVolume > 0.0f);
 			Vector3 vCar = goCar.transform.position;
 			foreach (Vector3 v in avMarks)

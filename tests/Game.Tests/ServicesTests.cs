@@ -102,19 +102,20 @@ public class ServicesTests
 		}
 	}
 
+	private static readonly DateTime k_dtDay = new DateTime(2030, 6, 15, 12, 0, 0, DateTimeKind.Local);
+
 	// The local time server's date: the reward is added when it is a later day than the last reward, and once.
 	[Theory]
 	[InlineData(24, 1)]
 	[InlineData(1, 0)]
 	public void NewDayByTheTimeServerAddsTheDailyRewardOnce(int nHoursLater, int nRewards)
 	{
+		using (TimeServer server = new TimeServer(k_dtDay))
 		using (World world = new World())
-		using (TimeServer server = new TimeServer())
 		{
 			world.ToTitle();
-			DateTime dtDay = new DateTime(2030, 6, 15, 12, 0, 0, DateTimeKind.Local);
-			server.SetTime(dtDay);
-			server.SetTime(dtDay.AddHours(nHoursLater));
+			server.SetTime(k_dtDay);
+			server.SetTime(k_dtDay.AddHours(nHoursLater));
 			Resume();
 			Assert.Equal(nRewards, EncryptedPlayerPrefs.GetInt("Reward_k_eSuperCop", 0));
 
@@ -122,6 +123,33 @@ public class ServicesTests
 			Resume();
 			Assert.False(GameManager.Get.HasNotificationAndDailyReward());
 			Assert.Equal(1 + nRewards, GameManager.Get.GetConsumableQuantity(GameManager.EConsumableType.k_eSuperCop));
+		}
+	}
+
+	// Issue 15: the time is asked for when the app starts, so a start a day on from the last reward gives the daily
+	// reward at the main menu, once.
+	[Fact]
+	public void AStartADayOnGivesTheDailyRewardAtTheMainMenuOnce()
+	{
+		using (TimeServer server = new TimeServer(k_dtDay))
+		using (World world = new World())
+		{
+			world.ToTitle();
+			TimeServer.Received(k_dtDay);
+			World.TapOn("GuiBtnBigStartSelected");
+
+			server.m_dtNow = k_dtDay.AddDays(1.0);
+			TimeServer.NewProcess();
+			world.Restart();
+			world.ToTitle();
+			TimeServer.Received(server.m_dtNow);
+			for (int i = 0; i < 2; ++i)
+			{
+				World.TapOn("GuiBtnBigStartSelected");
+				Engine.Key(KeyCode.Escape);
+				Engine.Frames(4);
+			}
+			Assert.Equal(1, EncryptedPlayerPrefs.GetInt("Reward_k_eSuperCop", 0));
 		}
 	}
 
@@ -194,16 +222,18 @@ public class ServicesTests
 		loaded(k_sLeaderboard, new List<GPGScore> { new GPGScore { playerId = sFriend, displayName = sFriend, value = nScore } });
 	}
 
-	// An HTTP server on 127.0.0.1 (a free port) whose replies carry the Date it is set to, made the game's time
-	// server; on dispose it is stopped and the game's last time is cleared again (a refresh that fails).
+	// An HTTP server on 127.0.0.1 (a free port) whose replies carry the Date it is set to, made the game's time server
+	// for the app's next run (the game reads it when it first asks); on dispose it is stopped and the setting restored.
 	private sealed class TimeServer : IDisposable
 	{
+		private const string k_sServerUrlVariable = "TIME_SERVER_URL";
 		private readonly HttpListener m_listener = new HttpListener();
-		private readonly string m_sOldUrl = InternetDateTime.Get.m_sServerUrl;
-		private DateTime m_dtNow;
+		private readonly string m_sOldUrl = Environment.GetEnvironmentVariable(k_sServerUrlVariable);
+		public DateTime m_dtNow;
 
-		public TimeServer()
+		public TimeServer(DateTime dtNow)
 		{
+			m_dtNow = dtNow;
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int nPort = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -212,7 +242,15 @@ public class ServicesTests
 			m_listener.Prefixes.Add(sUrl);
 			m_listener.Start();
 			Task.Run(Serve);
-			InternetDateTime.Get.m_sServerUrl = sUrl;
+			Environment.SetEnvironmentVariable(k_sServerUrlVariable, sUrl);
+			NewProcess();
+		}
+
+		// A new run of the app is a new process: its time is asked for afresh (replies to the last run's requests
+		// go to the old instance).
+		public static void NewProcess()
+		{
+			typeof(InternetDateTime).GetField("g_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 
 		private void Serve()
@@ -236,29 +274,25 @@ public class ServicesTests
 		{
 			m_dtNow = dt;
 			Resume();
-			WaitFor(() => InternetDateTime.Get.Last == dt);
+			Received(dt);
+		}
+
+		// Waits in real time for the game's time to be dt.
+		public static void Received(DateTime dt)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (InternetDateTime.Get.Last != dt && watch.ElapsedMilliseconds < 5000)
+			{
+				Thread.Sleep(10);
+			}
+			Assert.True(InternetDateTime.Get.Last == dt, "the time server's reply did not arrive");
 		}
 
 		public void Dispose()
 		{
 			m_listener.Close();
-			// Asked again until a refresh has failed after any still on their way.
-			WaitFor(() =>
-			{
-				InternetDateTime.Get.Refresh();
-				return !InternetDateTime.Get.Last.HasValue;
-			});
-			InternetDateTime.Get.m_sServerUrl = m_sOldUrl;
-		}
-
-		private static void WaitFor(Func<bool> bDone)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!bDone() && watch.ElapsedMilliseconds < 5000)
-			{
-				Thread.Sleep(10);
-			}
-			Assert.True(bDone(), "the time server's reply did not arrive");
+			Environment.SetEnvironmentVariable(k_sServerUrlVariable, m_sOldUrl);
+			NewProcess();
 		}
 	}
 }

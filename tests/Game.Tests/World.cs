@@ -13,9 +13,14 @@ public sealed class World : IDisposable
 {
 	public readonly string m_sSaveDir;
 	public readonly string m_sObbDir;
+	private readonly bool m_bDebugBuild;
+	private readonly bool m_bInternet;
 
-	public World(bool bExternalStorage = true)
+	// The device's settings as the host reads them: external storage, a development build, a network.
+	public World(bool bExternalStorage = true, bool bDebugBuild = false, bool bInternet = false)
 	{
+		m_bDebugBuild = bDebugBuild;
+		m_bInternet = bInternet;
 		string sRoot = Path.Combine(Path.GetTempPath(), "carchase-" + Guid.NewGuid().ToString("N"));
 		m_sSaveDir = Path.Combine(sRoot, "save");
 		m_sObbDir = bExternalStorage ? Path.Combine(sRoot, "obb") : string.Empty;
@@ -31,7 +36,7 @@ public sealed class World : IDisposable
 		{
 			Scenes.MakeObb(m_sObbDir);
 		}
-		Scenes.Start(m_sSaveDir, m_sObbDir);
+		Scenes.Start(m_sSaveDir, m_sObbDir, bDebugBuild: m_bDebugBuild, bInternet: m_bInternet);
 	}
 
 	// Boots into the front end and runs until the title screen is up.
