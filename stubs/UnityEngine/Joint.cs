@@ -30,11 +30,17 @@ namespace UnityEngine
 					Rigidbody rb = GetComponent<Rigidbody>();
 					if (rb != null)
 					{
-						rb.velocity = value.velocity + Vector3.Cross(value.angularVelocity, transform.position - value.transform.position);
+						rb.velocity = ConnectedVelocity(transform.position);
 						rb.angularVelocity = value.angularVelocity;
 					}
 				}
 			}
+		}
+
+		// The connected body's velocity at a world point.
+		private Vector3 ConnectedVelocity(Vector3 vPoint)
+		{
+			return m_connectedBody.velocity + Vector3.Cross(m_connectedBody.angularVelocity, vPoint - m_connectedBody.transform.position);
 		}
 
 		internal void Hold(float fDeltaTime)
@@ -46,7 +52,7 @@ namespace UnityEngine
 			}
 			Transform tConnected = m_connectedBody.transform;
 			Vector3 vHeld = tConnected.TransformPoint(m_vHeldPosition);
-			Vector3 vVelocity = m_connectedBody.velocity + Vector3.Cross(m_connectedBody.angularVelocity, vHeld - tConnected.position);
+			Vector3 vVelocity = ConnectedVelocity(vHeld);
 			float fForce = rb.mass * (vVelocity - rb.velocity).magnitude / fDeltaTime;
 			if (fForce > breakForce)
 			{
