@@ -19,9 +19,9 @@ public class CarVFX : MonoBehaviour
         {
             get
             {
-                // This assumes Create has found a particle system. When m_bUse is false,
-                // m_particleSystem stays null.
-                return m_particleSystem.IsAlive();
+                // This assumes Create has found a particle system whenever m_bUse is true. When
+                // m_bUse is false, m_particleSystem stays null.
+                return m_bUse && m_particleSystem.IsAlive();
             }
         }
 
@@ -374,7 +374,10 @@ public class CarVFX : MonoBehaviour
         {
             // The rotation is reset to the car's current yaw plus 45 degrees so the blast lines up
             // with the car. Play then clears old particles and moves the system onto the car.
-            m_instaRam.m_particleSystem.startRotation = ((transform.eulerAngles.y + 45) * Mathf.Deg2Rad);
+            if (m_instaRam.m_bUse)
+            {
+                m_instaRam.m_particleSystem.startRotation = ((transform.eulerAngles.y + 45) * Mathf.Deg2Rad);
+            }
             m_instaRam.Play(transform.position, transform.rotation, true);
             
         }
@@ -437,6 +440,11 @@ public class CarVFX : MonoBehaviour
 
     public void EmitSkidSmoke(Vector3 vWheelGroundPoint, float fSkidGroundSpeed)
     {
+        if (!m_skidSmoke.m_bUse)
+        {
+            return;
+        }
+
         // The emitter's own velocity settings are turned into world space, then 5% of the car's
         // velocity is added so the smoke trails the car.
         Vector3 Vel = transform.TransformDirection(m_skidSmoke.m_emitter.localVelocity) + m_skidSmoke.m_emitter.worldVelocity;

@@ -265,16 +265,19 @@ public class PropsEffectsTests
 	}
 
 	// A car sliding sideways over a skid surface leaves marks on it, more each frame it slides (issue 15: the mesh is
-	// sent again each frame), and skids aloud with its smoke (issue 14: no error); one going straight does not.
+	// sent again each frame), and skids aloud, with its smoke or without any (no error); one going straight does not.
 	[Theory]
-	[InlineData(45.0f, true)]
-	[InlineData(0.0f, false)]
-	public void SlidingCarLeavesSkidmarks(float fYaw, bool bSlides)
+	[InlineData(45.0f, true, true)]
+	[InlineData(45.0f, true, false)]
+	[InlineData(0.0f, false, true)]
+	public void SlidingCarLeavesSkidmarks(float fYaw, bool bSlides, bool bSmoke)
 	{
 		using (World world = new World())
 		{
 			Skidmarks skidmarks = null;
-			Engine.RegisterResource(Scenes.k_asCarPrefabs[0], PlayerCar(0.0f));
+			GameObject goPrefab = PlayerCar(0.0f);
+			goPrefab.GetComponent<CarVFX>().m_skidSmoke.m_bUse = bSmoke;
+			Engine.RegisterResource(Scenes.k_asCarPrefabs[0], goPrefab);
 			TutorialCameraTests.PlayTutorial(world, go => skidmarks = Box("Tarmac", 0.0f, new Vector3(60.0f, 1.0f, 60.0f), true).AddComponent<Skidmarks>(), go =>
 			{
 				Tutorial.TutorialState wait = TutorialCameraTests.Wait();
