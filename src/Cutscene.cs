@@ -140,7 +140,10 @@ public class Cutscene : MonoBehaviour
 							}
 						
 							// Rotation
-							actor.m_oGameObject.transform.rotation = Quaternion.LookRotation(-actor.m_oTransformLocator.transform.forward, actor.m_oTransformLocator.transform.up);
+							if (actor.m_oTransformLocator)
+							{
+								actor.m_oGameObject.transform.rotation = Quaternion.LookRotation(-actor.m_oTransformLocator.transform.forward, actor.m_oTransformLocator.transform.up);
+							}
 							
 							if (actor.m_oMetaDataLocator)
 							{
@@ -196,6 +199,11 @@ public class Cutscene : MonoBehaviour
 		{
 			m_eventAnimation.Rewind();
 			m_eventAnimation.Play();
+		}
+
+		foreach (Actor actor in m_actors)
+		{
+			actor.m_vLastPos = Vector3.zero;
 		}
 
 		m_ePlaybackState = EPlaybackState.k_ePlaying;
