@@ -649,9 +649,9 @@ public class DriveAI : MonoBehaviour {
 
     void OnCollisionStay(Collision collision) {
         //This collision might be from the instaram object
-        if (m_InstaramTakedownObject) {
-            // Any ongoing contact replays the enter logic once while an instaram object is
-            // pending. The object is then cleared, whether or not that contact was with it.
+        if (m_InstaramTakedownObject && m_InstaramTakedownObject == collision.gameObject) {
+            // Ongoing contact with the pending instaram object replays the enter logic once.
+            // The object is then cleared.
             OnCollisionEnter(collision);
             m_InstaramTakedownObject = null;
         }
