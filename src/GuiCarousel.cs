@@ -66,9 +66,8 @@ public class GuiCarousel
 
                 m_currentVelocity = ( value > m_targetItem ? k_fMaxVelocity : -k_fMaxVelocity );
                 m_currentVelocity = m_currentVelocity / fMaxFling * k_fVelocityScalePerItem;
+                float fItemDistance = (float)( Mathf.Max( Mathf.Abs( value - m_targetItem ), 1.0f ) );
                 m_targetItem = value;
-
-                float fItemDistance = (float)( Mathf.Max( Mathf.Abs( m_targetItem - m_targetItem ), 1.0f ) );
                 m_currentVelocity = m_currentVelocity * k_fVelocityScalePerItem * fItemDistance;
                 
                 m_fTimeToReachTarget = fItemDistance * k_fTimePerItem;
@@ -174,7 +173,10 @@ public class GuiCarousel
             fAvgVelocity += fVel;
         }
         
-        fAvgVelocity /= m_velocityQueue.Count;
+        if ( m_velocityQueue.Count > 0 )
+        {
+            fAvgVelocity /= m_velocityQueue.Count;
+        }
         
         m_currentVelocity = fAvgVelocity;
 
