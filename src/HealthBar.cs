@@ -54,7 +54,7 @@ public class HealthBar : MonoBehaviour
         if (!LevelManager.Get.IsHUDWanted())
         {
             // Alpha is zeroed as well as hiding, so when the HUD returns the early-out below keeps
-            // the bar invisible until health changes.
+            // the bar invisible until health changes, unless it is always displayed.
             m_progressBar.hidden = true;
             m_progressBar.BarHidden = true;
 
@@ -84,7 +84,7 @@ public class HealthBar : MonoBehaviour
         }
 
         // First check whether we should update anything at all
-        if(!m_bBeingDisplayed && m_progressBar.BarColor.a == 0)
+        if(!m_bBeingDisplayed && !m_bAlwaysDisplayed && m_progressBar.BarColor.a == 0)
             return;
 
         Vector3 screenposition = Camera.mainCamera.WorldToScreenPoint(transform.position);
