@@ -42,6 +42,8 @@ public class JointController : MonoBehaviour
 
 	private bool m_bIsAHinge;
 
+	private System.Type m_originalJointType;
+
 	private JointMotor m_originalMotor;
 
 	private JointLimits m_originalLimits;
@@ -74,6 +76,7 @@ public class JointController : MonoBehaviour
 		this.m_vOriginalAnchor = this.m_joint.anchor;
 		this.m_fOriginalBreakForce = this.m_joint.breakForce;
 		this.m_fOriginalBreakTorque = this.m_joint.breakTorque;
+		this.m_originalJointType = this.m_joint.GetType();
 		if (this.m_hingeJoint != null)
 		{
 			this.m_bIsAHinge = true;
@@ -179,7 +182,7 @@ public class JointController : MonoBehaviour
 			}
 			else
 			{
-				this.m_joint = base.gameObject.AddComponent<Joint>();
+				this.m_joint = base.gameObject.AddComponent(this.m_originalJointType) as Joint;
 			}
 			this.m_joint.connectedBody = this.m_connectedRigidbody;
 			this.m_joint.axis = this.m_vOriginalAxis;
@@ -189,6 +192,8 @@ public class JointController : MonoBehaviour
 			this.m_joint.breakTorque = this.m_fOriginalBreakTorque;
 		}
 		base.transform.parent = this.m_tOriginalParent;
+		base.transform.localPosition = this.m_vClosedLocalPos;
+		base.transform.localRotation = this.m_qClosedLocalRot;
 		base.rigidbody.mass = this.m_fRigidbodyMass * 0.01f;
 		// This restores the lock or break state chosen in the inspector, not the current one.
 		this.EnableBreak(this.m_bOriginalBreakEnabled, false);
@@ -240,7 +245,9 @@ public class JointController : MonoBehaviour
 			{
 				// A hidden part is locked and has collisions turned off, so nothing can hit it or
 				// break it.
+				bool bBreakEnabled = this.m_bBreakEnabled;
 				this.EnableBreak(false, false);
+				this.m_bBreakEnabled = bBreakEnabled;
 			}
 			this.m_bObjectActive = bActive;
 		}
