@@ -323,6 +323,12 @@ public class MainMenuScreen : BaseMainMenuScreen
                 // The extra item is counted only after the indices are set, so the loop bound
                 // above excludes the new ad slot.
                 m_carousel.m_numItems++;
+
+                // Fallback in case we have not been able to identify the place to put it in
+                if (m_nAdIndex == -1)
+                {
+                    m_nAdIndex = m_carousel.m_numItems - 1;
+                }
             }
         }
     }
