@@ -52,9 +52,9 @@ using UnityEngine;
             }
 
             
-            // A null prefab array throws here; an empty one leaves the destroy arrays null, which
-            // the hit, activation and restore loops then index.
-            if (m_oDestroyPrefabs.Length > 0)
+            // A null prefab array throws here; an empty one yields empty destroy arrays, which
+            // the hit, activation and restore loops then skip.
+            if (m_oDestroyPrefabs.Length >= 0)
 			{
 				m_oDestroyObjects = new GameObject[m_oDestroyPrefabs.Length];
 				m_destroyEmitters = new ParticleEmitter[m_oDestroyPrefabs.Length];
@@ -76,7 +76,7 @@ using UnityEngine;
 						m_destroyEmitters[i] = m_oDestroyObjects[i].GetComponent<ParticleEmitter>();
 						
 						//Cheesy performance saver
-						if(GameManager.Get.PlatformPowerIndex == 0)
+						if(GameManager.Get.PlatformPowerIndex == 0 && m_destroyEmitters[i] != null)
 						{
 							// Halves emission on the lowest power tier, e.g. a range of 10 to 20
 							// particles becomes 5 to 10.
