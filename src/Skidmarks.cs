@@ -79,7 +79,7 @@ public class Skidmarks : MonoBehaviour
 			{
 				// Zero-intensity placeholders fill every slot so that all vertex and index arrays
 				// start out set. None has a predecessor, so each quad is degenerate.
-				AddSkidMark( m_transform.position + m_boxCollider.center, Vector3.up, 0.0f, -1 );
+				AddSkidMark( m_transform.TransformPoint( m_boxCollider.center ), Vector3.up, 0.0f, -1 );
 					
 				m_vUVs[index * 2]		= new Vector2( 0.0f, 0.0f );
 				m_vUVs[index * 2 + 1]	= new Vector2( 1.0f, 0.0f ); 
@@ -88,20 +88,20 @@ public class Skidmarks : MonoBehaviour
 				m_colors[index * 2 + 1]	= new Color( 0.0f, 0.0f, 0.0f, 1.0f );
 			}
 			
-			Vector3	xRange	= m_transform.right * m_boxCollider.size.x * 0.5f;
-			Vector3 yRange	= m_transform.up * m_boxCollider.size.y * 0.5f;
-			Vector3 zRange	= m_transform.forward * m_boxCollider.size.z * 0.5f;
+			Vector3	xRange	= Vector3.right * m_boxCollider.size.x * 0.5f;
+			Vector3 yRange	= Vector3.up * m_boxCollider.size.y * 0.5f;
+			Vector3 zRange	= Vector3.forward * m_boxCollider.size.z * 0.5f;
 
 			// The count has already reached m_nMaxMarks, so these eight corners overwrite slots 0
 			// to 7 and the bounds below span the whole collider box.
-			AddSkidMark( m_transform.position + m_boxCollider.center - xRange - yRange - zRange, Vector3.up, 0.0f, -1 );
-			AddSkidMark( m_transform.position + m_boxCollider.center + xRange - yRange - zRange, Vector3.up, 0.0f, -1 );
-			AddSkidMark( m_transform.position + m_boxCollider.center - xRange + yRange - zRange, Vector3.up, 0.0f, -1 );
-			AddSkidMark( m_transform.position + m_boxCollider.center + xRange + yRange - zRange, Vector3.up, 0.0f, -1 );
-			AddSkidMark( m_transform.position + m_boxCollider.center - xRange - yRange + zRange, Vector3.up, 0.0f, -1 );
-			AddSkidMark( m_transform.position + m_boxCollider.center + xRange - yRange + zRange, Vector3.up, 0.0f, -1 );
-			AddSkidMark( m_transform.position + m_boxCollider.center - xRange + yRange + zRange, Vector3.up, 0.0f, -1 );
-			AddSkidMark( m_transform.position + m_boxCollider.center + xRange + yRange + zRange, Vector3.up, 0.0f, -1 );
+			AddSkidMark( m_transform.TransformPoint( m_boxCollider.center - xRange - yRange - zRange ), Vector3.up, 0.0f, -1 );
+			AddSkidMark( m_transform.TransformPoint( m_boxCollider.center + xRange - yRange - zRange ), Vector3.up, 0.0f, -1 );
+			AddSkidMark( m_transform.TransformPoint( m_boxCollider.center - xRange + yRange - zRange ), Vector3.up, 0.0f, -1 );
+			AddSkidMark( m_transform.TransformPoint( m_boxCollider.center + xRange + yRange - zRange ), Vector3.up, 0.0f, -1 );
+			AddSkidMark( m_transform.TransformPoint( m_boxCollider.center - xRange - yRange + zRange ), Vector3.up, 0.0f, -1 );
+			AddSkidMark( m_transform.TransformPoint( m_boxCollider.center + xRange - yRange + zRange ), Vector3.up, 0.0f, -1 );
+			AddSkidMark( m_transform.TransformPoint( m_boxCollider.center - xRange + yRange + zRange ), Vector3.up, 0.0f, -1 );
+			AddSkidMark( m_transform.TransformPoint( m_boxCollider.center + xRange + yRange + zRange ), Vector3.up, 0.0f, -1 );
 			
 			// The bounds now cover the box, so LateUpdate can skip recalculating them.
 			m_bRecalculateBounds = false;
@@ -136,7 +136,7 @@ public class Skidmarks : MonoBehaviour
 	{
 		// Nothing is added while this object's collider is disabled; LateUpdate disables the box
 		// collider away from the camera.
-		if( !collider.enabled ) return -1;
+		if( collider != null && !collider.enabled ) return -1;
 		if( fIntensity > 1.0f ) fIntensity = 1.0f;
 		if( fIntensity < 0.0f ) return -1;
 		
