@@ -133,7 +133,10 @@ public class SplashScreen : GuiScreen
 	{
 		// Frame 0 is kept and shown as a static background, which is why the unload loop starts at
 		// 1.
-		m_background.m_texture = m_animationFrames[0];
+		if (m_animationFrames.Length > 0)
+		{
+			m_background.m_texture = m_animationFrames[0];
+		}
 
 		for (int i = 1; i < m_nAnimationCount; i++)
 		{
@@ -146,9 +149,9 @@ public class SplashScreen : GuiScreen
 	public override void GuiUpdate()
 	{
 		// An empty last slot means frames were unloaded after Start was pressed, so they are
-		// reloaded before animating again; with m_nAnimationCount of 0 this index is -1 and
-		// throws.
-		if (m_animationFrames[m_nAnimationCount - 1] == null)
+		// reloaded before animating again; with m_nAnimationCount of 0 there is nothing to
+		// check.
+		if (m_animationFrames.Length > 0 && m_animationFrames[m_nAnimationCount - 1] == null)
 		{
 			LoadAnimation();
 		}
