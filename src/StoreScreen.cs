@@ -49,6 +49,8 @@ public class StoreScreen : BaseMainMenuScreen
 		public bool m_bShowIfStoreUnavailable = true;
 		[System.NonSerialized]
 		public bool m_bVisible = true;
+		[System.NonSerialized]
+		public string m_sVideoDescriptionFormat;
 	}
 	
     private const string k_sMenuLanguageSheet = "MenuScreens";
@@ -205,6 +207,7 @@ public class StoreScreen : BaseMainMenuScreen
             GameManager.Get.StoreHasBeenSetup -= SetupConumerableQuantities;
             GameManager.Get.StoreHasBeenSetup -= CheckStoreProductAvailabilty;
         }
+        ZalnoviaAds.UpdateVideoDetails -= CheckIncentiveVideoDetails;
     }
 
     void AddStoreProducts()
@@ -263,6 +266,7 @@ public class StoreScreen : BaseMainMenuScreen
 
         if (!string.IsNullOrEmpty(GameManager.Get.StartingItem))
         {
+            int nVisibleIndex = 0;
             for (int i = 0; i < m_storeGroupDescriptionList.Length; ++i)
             {
                 if (m_storeGroupDescriptionList[i].m_bVisible)
@@ -273,10 +277,11 @@ public class StoreScreen : BaseMainMenuScreen
                         // several visible groups contain the id, the last one wins.
                         if (string.Compare(GameManager.Get.StartingItem.ToLower(), m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_sStoreId.ToLower()) == 0)
                         {
-                            m_carousel.SetItem(i);
+                            m_carousel.SetItem(nVisibleIndex);
                             break;
                         }
                     }
+                    ++nVisibleIndex;
                            
                 }
             }
@@ -360,17 +365,17 @@ public class StoreScreen : BaseMainMenuScreen
 			return true;
 		}
 
-        // An invisible group consumes an extra index, so the current point is given to the next
+        // Invisible groups are skipped, so the current point is given to the next visible
         // group instead.
         foreach (float p in points)
         {
-            if (!m_storeGroupDescriptionList[itemIndex].m_bVisible)
+            while (itemIndex < m_storeGroupDescriptionList.Length && !m_storeGroupDescriptionList[itemIndex].m_bVisible)
             {
                 itemIndex++;
-                if (itemIndex >= m_storeGroupDescriptionList.Length)
-                {
-                    break;
-                }
+            }
+            if (itemIndex >= m_storeGroupDescriptionList.Length)
+            {
+                break;
             }
             // Half an item width of slack on each side keeps items that are partly on screen drawn
             // while sliding. The x shift makes p the centre of the item.
@@ -648,10 +653,13 @@ public class StoreScreen : BaseMainMenuScreen
                 {
                     if (m_storeGroupDescriptionList[i].m_purchasableItemDescriptionList[j].m_transactionType ==  StoreTransactionType.k_eVideo)
                     {
-                        // {0} receives the amount and {1} the name. The description text is
-                        // replaced, so once its placeholders are filled, later calls have nothing
-                        // left to update.
-                        m_storeGroupDescriptionList[i].m_description.m_sText = string.Format(m_storeGroupDescriptionList[i].m_description.m_sText, m_sIncentiveVideoAmount, m_sIncentiveVideoName);
+                        // {0} receives the amount and {1} the name. The original text is kept,
+                        // so later calls can fill its placeholders again.
+                        if (m_storeGroupDescriptionList[i].m_sVideoDescriptionFormat == null)
+                        {
+                            m_storeGroupDescriptionList[i].m_sVideoDescriptionFormat = m_storeGroupDescriptionList[i].m_description.m_sText;
+                        }
+                        m_storeGroupDescriptionList[i].m_description.m_sText = string.Format(m_storeGroupDescriptionList[i].m_sVideoDescriptionFormat, m_sIncentiveVideoAmount, m_sIncentiveVideoName);
                     }
                     
                     
