@@ -192,6 +192,10 @@ public class TouchFollowControl : MonoBehaviour
 			// keep keys pointing the way the car goes.
 			if (m_bReverseControls)
 				vPathEndPoint = - vPathEndPoint;
+			m_vWhipVector = vPathEndPoint;
+			m_qWhipRotation = Quaternion.LookRotation( m_vWhipVector, Vector3.up );
+			m_fWhipVelocity = 0.0f;
+			m_bWhipGrabbed = true;
 			
 			if (m_bReverseControls)
 				m_trajectoryPath.NewBezierPathToCar( transform.position + vPathEndPoint, k_fPathDistBehindCar );
@@ -429,9 +433,9 @@ public class TouchFollowControl : MonoBehaviour
 	//Determine which way to "snap" the whip when the player releases their finger from the screen. 
 	void DetermineWhipTargetVector()
 	{
-		// Falls back to straight behind the car; it is flipped along with every other target when
+		// Falls back to straight ahead of the car; it is flipped along with every other target when
 		// reverse controls are on.
-		m_vWhipTargetVector = - transform.forward;
+		m_vWhipTargetVector = transform.forward;
 
 		RoadAIJunction oJunction = LevelManager.Get.GetClosestJunction(transform.position, k_fJunctionSearchRadius );
 		
