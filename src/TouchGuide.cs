@@ -157,6 +157,8 @@ public class TouchGuide : MonoBehaviour
 		// Both offsets map an angle in -180..180 onto 0..1 for the shader thresholds; -90 gives
 		// 0.25.
 		float	fHorizontalOffset2 = ( -fTargetPositionAngle + 180.0f ) / 360.0f ;
+		if( fHorizontalOffset2 < 0f || fHorizontalOffset2 > 1f )
+			fHorizontalOffset2 = Mathf.Repeat( fHorizontalOffset2, 1f );
 
 		m_GuideMaterial.SetFloat( "_ThresholdHigh", fHorizontalOffset );
 		m_GuideMaterial.SetFloat( "_ThresholdLow", fHorizontalOffset2);

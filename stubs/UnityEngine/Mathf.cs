@@ -29,6 +29,7 @@ namespace UnityEngine
 		public static float Clamp(float f, float fMin, float fMax) { return f < fMin ? fMin : (f > fMax ? fMax : f); }
 		public static int Clamp(int n, int nMin, int nMax) { return n < nMin ? nMin : (n > nMax ? nMax : n); }
 		public static float Clamp01(float f) { return Clamp(f, 0f, 1f); }
+		public static float Repeat(float f, float fLength) { return Clamp(f - Floor(f / fLength) * fLength, 0f, fLength); }
 		public static float Lerp(float a, float b, float fT) { return a + (b - a) * Clamp01(fT); }
 
 		// Hermite ease between from and to; fT clamped to 0..1.
