@@ -151,6 +151,11 @@ public class TouchJoyPadControl : MonoBehaviour
 				{
 					ProcessTouch(oTouch.fingerId, oTouch.position);
 				}
+				else if (m_bThumbGrabbed && oTouch.fingerId == m_nThumbTouchId)
+				{
+					m_bThumbGrabbed = false;
+					m_vJoypadPosition.x = m_vJoypadPosition.y = 0;
+				}
 			}
 		}
 		else if (Input.GetMouseButton(0))

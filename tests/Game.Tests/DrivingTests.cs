@@ -122,6 +122,21 @@ public class DrivingTests
 		}
 	}
 
+	// A thumb lifted off the joypad lets it go, also while another finger stays on the screen.
+	[Fact]
+	public void TheJoypadLetsGoWhenItsThumbLiftsWhileAnotherFingerStaysDown()
+	{
+		using (World world = new World())
+		{
+			GameObject goCar = Play(world, GameManager.EControlType.kJoyPad);
+			Engine.TouchDown(0, 0.5f * Screen.width, 0.5f * Screen.height);
+			Drag(goCar, 0.87f, 0.83f, 0.87f, 0.6f);
+			Engine.TouchUp(1);
+			Engine.Frames(5);
+			Assert.Equal(0.0f, goCar.GetComponent<CarPhysics>().GetThrottle());
+		}
+	}
+
 	// The length of drawn line left ahead of the car sets its throttle, which falls to nothing at the line's end.
 	[Fact]
 	public void TheDrawnLineLeftAheadSetsTheThrottle()
