@@ -259,7 +259,7 @@ public class TouchRamControl : MonoBehaviour
 
             return;
         }
-        else if (m_ramProgressBar.hidden)
+        else if (m_ramProgressBar != null && m_ramProgressBar.hidden)
         {
             m_hintBlob.hidden = false;
             m_ramProgressBar.hidden = false;
@@ -270,26 +270,29 @@ public class TouchRamControl : MonoBehaviour
 
         // Per-frame charge; the colour and image are swapped only when the state changes, so
         // sprite images are not reset every frame.
-        m_ramProgressBar.value = ChargeAmount;
-        if (m_ramProgressBar.value >= 1.0f)
+        if (m_ramProgressBar != null)
         {
-            if (m_ramProgressBar.BarColor != m_ramBarColorCharged)
+            m_ramProgressBar.value = ChargeAmount;
+            if (m_ramProgressBar.value >= 1.0f)
             {
-                m_ramProgressBar.BarColor = m_ramBarColorCharged;
-				m_ramProgressBar.setSpriteImage(GameManager.Get.IsControlLeftHanded ? k_sRamCoolBaseRightImg : k_sRamCoolBaseLeftImg);
-            }
-            m_ramProgressBar.BarHidden = true;
+                if (m_ramProgressBar.BarColor != m_ramBarColorCharged)
+                {
+                    m_ramProgressBar.BarColor = m_ramBarColorCharged;
+				    m_ramProgressBar.setSpriteImage(GameManager.Get.IsControlLeftHanded ? k_sRamCoolBaseRightImg : k_sRamCoolBaseLeftImg);
+                }
+                m_ramProgressBar.BarHidden = true;
 
-            m_hintBlob.color = m_hintBlobRamColor;
-        }
-        else
-        {
-            if (m_ramProgressBar.BarColor != m_ramBarColorCharging)
-            {
-                m_ramProgressBar.BarColor = m_ramBarColorCharging;
-				m_ramProgressBar.setSpriteImage(GameManager.Get.IsControlLeftHanded ? k_sRamCoolBaseChargeRightImg : k_sRamCoolBaseChargeLeftImg);
+                m_hintBlob.color = m_hintBlobRamColor;
             }
-            m_ramProgressBar.BarHidden = false;
+            else
+            {
+                if (m_ramProgressBar.BarColor != m_ramBarColorCharging)
+                {
+                    m_ramProgressBar.BarColor = m_ramBarColorCharging;
+				    m_ramProgressBar.setSpriteImage(GameManager.Get.IsControlLeftHanded ? k_sRamCoolBaseChargeRightImg : k_sRamCoolBaseChargeLeftImg);
+                }
+                m_ramProgressBar.BarHidden = false;
+            }
         }
 
         // The meter still updates while time is stopped or a cutscene holds the car, but ram input
@@ -415,7 +418,8 @@ public class TouchRamControl : MonoBehaviour
 
             // The blob switches to the insta-ram colour while charging; Update sets it back to the
             // ram colour once the charge is full.
-            m_hintBlob.color = m_hintBlobInstaRamColor;
+            if (m_hintBlob != null)
+                m_hintBlob.color = m_hintBlobInstaRamColor;
         }
         else if (instaRam && Time.time > m_fCoolDownInstaRamTimer)
         {
