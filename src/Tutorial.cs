@@ -138,6 +138,7 @@ public class Tutorial : MonoBehaviour
 	bool m_bSteeredPositive = false;
 	bool m_bSteeredNegative = false;
 	float m_fTimedStateTimer;
+	float m_fSteerTarget;
 
 	CameraScript m_cameraScript;
 	IngameHUD m_ingameHUD;
@@ -302,6 +303,7 @@ public class Tutorial : MonoBehaviour
 			if(Time.time > m_fCurrentSuccessDelayTimer)
 			{
 				m_fCurrentTutorialTimer = null;
+				m_fCurrentSuccessDelayTimer = null;
 				ChangeState();
 			}
 			else
@@ -351,7 +353,7 @@ public class Tutorial : MonoBehaviour
 			break;
 		case ESuccessState.k_eSteered:
 			// Passes within 5 degrees either side of the target.
-			float angleDiff = Mathf.Abs(m_touchGuide.GetCurrentAngle() - m_currentState.m_eSuccessValue);
+			float angleDiff = Mathf.Abs(m_touchGuide.GetCurrentAngle() - m_fSteerTarget);
 			if(angleDiff < k_fSteeringAngleTolerance)
 			{
 				StatePerformed(ESuccessState.k_eSteered);
@@ -456,6 +458,8 @@ public class Tutorial : MonoBehaviour
 				if(ai != null)
 				{
 					LevelManager.SetTarget(m_currentState.m_oSpawnObjects[j]);
+					ai.HitByPlayer -= SmashFelonPerformed;
+					ai.Killed -= KillFelonPerformed;
 					ai.HitByPlayer += SmashFelonPerformed;
 					ai.Killed += KillFelonPerformed;
 				}
@@ -524,11 +528,13 @@ public class Tutorial : MonoBehaviour
 				// The guide targets +value when it lies above the current angle, else -value.
 				if(m_currentState.m_eSuccessValue > m_touchGuide.GetCurrentAngle())
 				{
+					m_fSteerTarget = m_currentState.m_eSuccessValue;
 					m_touchGuide.SetTargetAngle(m_currentState.m_eSuccessValue);
 					m_touchGuide.Show(true, false);
 				}
 				else
 				{
+					m_fSteerTarget = -m_currentState.m_eSuccessValue;
 					m_touchGuide.SetTargetAngle(-m_currentState.m_eSuccessValue);
 					m_touchGuide.Show(false, true);
 				}

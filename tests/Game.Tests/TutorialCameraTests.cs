@@ -145,6 +145,20 @@ public class TutorialCameraTests
 		}
 	}
 
+	// A one-way steering lesson whose value is not above the finger's angle puts its guide on the other side, and is
+	// passed there.
+	[Fact]
+	public void AOneWaySteeringLessonPassesWhereItsGuidePoints()
+	{
+		using (World world = new World())
+		{
+			TouchGuide guide = null;
+			PlayTutorial(world, go => guide = MakeGuide(go, Scenes.k_vPlayerStart), go => new Tutorial.TutorialState[] { Lesson("STEER", Tutorial.ESuccessState.k_eSteered, -30.0f), Wait() });
+			SteerTo(guide, 30.0f);
+			Assert.True(World.Shows("WAIT"), Engine.DrawnText());
+		}
+	}
+
 	// Job 14: the intro puts its actors (and the camera) on their locators; once it is over and play starts, the camera
 	// follows the player's car again.
 	[Fact]
