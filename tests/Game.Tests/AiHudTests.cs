@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 11 job 9, AI: the felon follows its route, a chasing car navigates to its target, traffic keeps its lane and
+// AI: the felon follows its route, a chasing car navigates to its target, traffic keeps its lane and
 // stops at junction lights. Roads and extra cars are built here from plain objects, before the level's own.
 public class AiTests
 {
@@ -199,7 +199,7 @@ public class AiTests
 	}
 }
 
-// Issue 11 job 10, HUD: the clock, bulletins, guide arrows, consumable counts and the health bar follow the level. Read
+// HUD: the clock, bulletins, guide arrows, consumable counts and the health bar follow the level. Read
 // from what GUI drew: the sprite toolkit's images by name and its texts as labels.
 public class HudTests
 {

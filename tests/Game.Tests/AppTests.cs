@@ -2,10 +2,10 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Issue 10, jobs 1-2: the boot scene and the app's start with its saved progress.
+// The boot scene and the app's start with its saved progress.
 public class AppTests
 {
-	// ---- job 1: boot ----
+	// ---- boot ----
 
 	[Fact]
 	public void BootWithTheMainExpansionFileLoadsTheFrontEnd()
@@ -47,7 +47,7 @@ public class AppTests
 		}
 	}
 
-	// ---- job 2: app start and saved progress ----
+	// ---- app start and saved progress ----
 
 	[Fact]
 	public void FirstStartMigratesOldSavesAndCountsItAndTheNextStartReadsBackWhatItSaved()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 11 job 7, driving: each control scheme that ControlManager selects from the options moves the player's car
+// Driving: each control scheme that ControlManager selects from the options moves the player's car
 // as the scheme says. The car starts at the origin heading along +z, so x is to its right and z ahead of it.
 public class DrivingTests
 {
@@ -88,7 +88,7 @@ public class DrivingTests
 		}
 	}
 
-	// Issue 15: the D-pad chosen in the pause menu's options drives the car once play resumes.
+	// The D-pad chosen in the pause menu's options drives the car once play resumes.
 	[Fact]
 	public void ControlsChosenInThePauseMenuDriveOnResume()
 	{
@@ -159,7 +159,7 @@ public class DrivingTests
 	}
 }
 
-// Issue 11 job 8, ramming: the ram button throws the player's car at the nearest felon ahead; pressed again while the
+// Ramming: the ram button throws the player's car at the nearest felon ahead; pressed again while the
 // ram recharges, it spends an insta-ram from stock. Played with the D-pad, which leaves the taps on the meter alone
 // (Push would take them for pushes and steer).
 public class RammingTests
@@ -231,7 +231,7 @@ public class RammingTests
 		}
 	}
 
-	// Issue 14: a finger held on the D-pad or the joypad keeps driving while another taps the ram button.
+	// A finger held on the D-pad or the joypad keeps driving while another taps the ram button.
 	[Theory]
 	[InlineData(GameManager.EControlType.kDPad)]
 	[InlineData(GameManager.EControlType.kJoyPad)]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Issue 10, jobs 3-5: the front end's screen stack, the title screen and the level select.
+// The front end's screen stack, the title screen and the level select.
 public class FrontEndTests
 {
 	private const string k_sPlay = "GuiBtnBigStartSelected";
@@ -45,7 +45,7 @@ public class FrontEndTests
 		return Engine.ScenesLoaded.Exists(s => s.StartsWith("LoadingScreen_"));
 	}
 
-	// ---- job 3: front-end navigation ----
+	// ---- front-end navigation ----
 
 	[Fact]
 	public void BottomBarChangesTheScreenOverTheTitleAndBackReturnsToTheTitle()
@@ -99,7 +99,7 @@ public class FrontEndTests
 		}
 	}
 
-	// ---- job 4: title screen ----
+	// ---- title screen ----
 
 	// Play on the first run with the tutorial unfinished starts the tutorial level; otherwise it opens the level select.
 	[Theory]
@@ -197,7 +197,7 @@ public class FrontEndTests
 		}
 	}
 
-	// ---- job 5: level select ----
+	// ---- level select ----
 
 	[Fact]
 	public void AnUnlockedLevelTappedLoadsItsSceneThroughTheLoadingScreen()

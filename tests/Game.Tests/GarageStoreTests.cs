@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 10, jobs 6 (garage) and 7 (store): the front end as the host builds it, driven by taps.
+// The garage and the store: the front end as the host builds it, driven by taps.
 public class GarageStoreTests
 {
 	private const string k_sCarForSale = "enforcer";
@@ -132,7 +132,7 @@ public class GarageStoreTests
 	}
 }
 
-// Front-end steps the issue 10 tests share.
+// Front-end steps the front end's tests share.
 internal static class Front
 {
 	// A fresh game on its main menu, with the bottom-bar screen drawn as sButton open.

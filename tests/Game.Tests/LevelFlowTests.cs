@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 11, jobs 1, 11 and 12: a level's flow from the intro to its end pages, the pause menu and the consumables,
+// A level's flow from the intro to its end pages, the pause menu and the consumables,
 // in the host's level scene.
 public class LevelFlowTests
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 11, jobs 2 to 6: the level modes' rules and the endless track, in the host's level scene with the mode's
+// The level modes' rules and the endless track, in the host's level scene with the mode's
 // objects added.
 public class ModeTests
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 11, jobs 16-18: props and pickups, the car's effects and sound, and the debug clock, in the host's level scene.
+// Props and pickups, the car's effects and sound, and the debug clock, in the host's level scene.
 public class PropsEffectsTests
 {
 	private const float k_fTimePenalty = 10.0f;
@@ -87,7 +87,7 @@ public class PropsEffectsTests
 		return Part(goCar, "Body").GetComponent<Renderer>();
 	}
 
-	// Job 16: on the car's way a prop that scores as a felon kill, a donut piece and a wall that costs time; a timed
+	// On the car's way a prop that scores as a felon kill, a donut piece and a wall that costs time; a timed
 	// lesson then ends the level in success, the piece is saved, and the next run's level leaves it out.
 	[Fact]
 	public void SmashedPropScoresDonutPieceIsCollectedAndSavedAndPenaltyCostsTime()
@@ -127,7 +127,7 @@ public class PropsEffectsTests
 		}
 	}
 
-	// Job 16 and 17: a crash into scenery flashes the car's body and, at half health, frees its bumper; the crash's
+	// A crash into scenery flashes the car's body and, at half health, frees its bumper; the crash's
 	// jolt breaks its joint, and the bumper comes off and is gone after its timeout.
 	[Fact]
 	public void CrashFlashesTheCarAndABreakablePartComesOffBelowItsHealth()
@@ -155,7 +155,7 @@ public class PropsEffectsTests
 		}
 	}
 
-	// Job 17: a part made free to break off (its health passed) while the car drives steadily stays on: nothing jolts
+	// A part made free to break off (its health passed) while the car drives steadily stays on: nothing jolts
 	// its joint.
 	[Fact]
 	public void ABreakablePartStaysOnWhileTheCarDrivesSteadily()
@@ -194,7 +194,7 @@ public class PropsEffectsTests
 		}
 	}
 
-	// Job 17: the siren sounds, the shadow sits on the road under the car, and a super cop gives the car its skin for
+	// The siren sounds, the shadow sits on the road under the car, and a super cop gives the car its skin for
 	// the super cop's time.
 	[Fact]
 	public void SirenShadowAndSuperCopSkinFollowTheCar()
@@ -264,7 +264,7 @@ public class PropsEffectsTests
 		}
 	}
 
-	// A car sliding sideways over a skid surface leaves marks on it, more each frame it slides (issue 15: the mesh is
+	// A car sliding sideways over a skid surface leaves marks on it, more each frame it slides (the mesh is
 	// sent again each frame), and skids aloud, with its smoke or without any (no error); one going straight does not.
 	[Theory]
 	[InlineData(45.0f, true, true)]
@@ -306,7 +306,7 @@ public class PropsEffectsTests
 		}
 	}
 
-	// Job 18: in a development build with the debug option on, the HUD clock shows the frame rate (60 frames each
+	// In a development build with the debug option on, the HUD clock shows the frame rate (60 frames each
 	// second here); with it off, the level's time.
 	[Theory]
 	[InlineData(true)]

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-// Issue 10, jobs 8 (options), 9 (loading screen), 10 (daily reward and notifications) and 11 (social).
+// The options, the loading screen, the daily reward and notifications, and the social services.
 public class ServicesTests
 {
 	// The game's mission leaderboards start at the third mission.
@@ -126,7 +126,7 @@ public class ServicesTests
 		}
 	}
 
-	// Issue 15: the time is asked for when the app starts, so a start a day on from the last reward gives the daily
+	// The time is asked for when the app starts, so a start a day on from the last reward gives the daily
 	// reward at the main menu, once.
 	[Fact]
 	public void AStartADayOnGivesTheDailyRewardAtTheMainMenuOnce()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 11, jobs 13-15: the tutorial, the intro cutscene and the camera, in the host's level scene.
+// The tutorial, the intro cutscene and the camera, in the host's level scene.
 public class TutorialCameraTests
 {
 	private static readonly Vector3 k_vStartLocation = new Vector3(20.0f, 0.25f, 0.0f);
@@ -114,7 +114,7 @@ public class TutorialCameraTests
 		Assert.True((vExpected - vActual).magnitude <= fTolerance, "expected " + vExpected + ", was " + vActual);
 	}
 
-	// Job 13: two-way steering on the guide's ring, then a ram, then a checkpoint reached, each passes its lesson; the
+	// Two-way steering on the guide's ring, then a ram, then a checkpoint reached, each passes its lesson; the
 	// last ends the level in success and the level counts as completed.
 	[Fact]
 	public void TutorialLessonsAdvanceOnSteeringRammingAndCheckpointsAndTheLastEndsTheLevelInSuccess()
@@ -159,7 +159,7 @@ public class TutorialCameraTests
 		}
 	}
 
-	// Job 14: the intro puts its actors (and the camera) on their locators; once it is over and play starts, the camera
+	// The intro puts its actors (and the camera) on their locators; once it is over and play starts, the camera
 	// follows the player's car again.
 	[Fact]
 	public void IntroCutscenePlaysItsActorsAndHandsTheCameraBack()
@@ -223,7 +223,7 @@ public class TutorialCameraTests
 		}
 	}
 
-	// Job 15: the camera follows the car, and a lesson restarting on its time limit snaps it behind the car at the
+	// The camera follows the car, and a lesson restarting on its time limit snaps it behind the car at the
 	// lesson's start.
 	[Fact]
 	public void CameraFollowsTheCarAndSnapsBehindItWhenALessonRestarts()
