@@ -66,7 +66,7 @@ public class GuiCarousel
 
                 m_currentVelocity = ( value > m_targetItem ? k_fMaxVelocity : -k_fMaxVelocity );
                 m_currentVelocity = m_currentVelocity / fMaxFling * k_fVelocityScalePerItem;
-                float fItemDistance = (float)( Mathf.Max( Mathf.Abs( value - m_targetItem ), 1.0f ) );
+                float fItemDistance = Mathf.Max( Mathf.Abs( value - m_targetItem ), 1.0f );
                 m_targetItem = value;
                 m_currentVelocity = m_currentVelocity * k_fVelocityScalePerItem * fItemDistance;
                 
@@ -248,7 +248,7 @@ public class GuiCarousel
         }
 
         // Allows 0.3 seconds per item moved, and never less than one item's time.
-        float fItemDistance = Mathf.Max((float)Mathf.Abs(m_targetItem - item), 1.0f);
+        float fItemDistance = Mathf.Max(Mathf.Abs(m_targetItem - item), 1.0f);
         m_fTimeToReachTarget = fItemDistance * k_fTimePerItem;
 
         if (m_targetItem != item)

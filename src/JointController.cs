@@ -4,7 +4,7 @@ public class JointController : MonoBehaviour
 {
 	public bool m_bBreakEnabled;
 
-	private const float m_fMassScale = 0.01f;
+	private const float k_fMassScale = 0.01f;
 
 	public int m_nHealthToEnableBreak = 100;
 
@@ -89,7 +89,7 @@ public class JointController : MonoBehaviour
 		}
 		// While attached the body is made very light so it does not drag on what it hangs from.
 		// For example, mass 50 becomes 0.5. OnJointBreak restores the full mass.
-		base.rigidbody.mass = this.m_fRigidbodyMass * 0.01f;
+		base.rigidbody.mass = this.m_fRigidbodyMass * k_fMassScale;
 		this.SetIgnoreCollisionWithConnectedColliders(true);
 		this.m_bOriginalBreakEnabled = this.m_bBreakEnabled;
 		this.EnableBreak(this.m_bBreakEnabled, false);
@@ -131,7 +131,7 @@ public class JointController : MonoBehaviour
 		{
 			// The stored break force is scaled down by the same factor as the mass. For example,
 			// 60 becomes 0.6, so the light body can still tear free.
-			this.m_joint.breakForce = this.m_fOriginalBreakForce * 0.01f;
+			this.m_joint.breakForce = this.m_fOriginalBreakForce * k_fMassScale;
 			if (this.m_hingeJoint != null)
 			{
 				this.m_hingeJoint.useSpring = false;
@@ -194,7 +194,7 @@ public class JointController : MonoBehaviour
 		base.transform.parent = this.m_tOriginalParent;
 		base.transform.localPosition = this.m_vClosedLocalPos;
 		base.transform.localRotation = this.m_qClosedLocalRot;
-		base.rigidbody.mass = this.m_fRigidbodyMass * 0.01f;
+		base.rigidbody.mass = this.m_fRigidbodyMass * k_fMassScale;
 		// This restores the lock or break state chosen in the inspector, not the current one.
 		this.EnableBreak(this.m_bOriginalBreakEnabled, false);
 		if (this.m_flashController != null)

@@ -116,7 +116,7 @@ public class TouchRamControl : MonoBehaviour
 
     void Awake()
     {
-        m_carPhysics = GetComponent<CarPhysics>() as CarPhysics;
+        m_carPhysics = GetComponent<CarPhysics>();
         m_carSound = GetComponent<CarSound>();
         m_carVFX = GetComponent<CarVFX>();
         m_ingameHUD = FindObjectOfType(typeof(IngameHUD)) as IngameHUD;

@@ -42,8 +42,8 @@ public class TouchSliderBarControl : MonoBehaviour
 
 	void Awake()
 	{
-		m_carPhysics        = transform.GetComponent<CarPhysics>() as CarPhysics;
-		m_trajectoryPath    = transform.GetComponent<TrajectoryPath>() as TrajectoryPath;
+		m_carPhysics        = transform.GetComponent<CarPhysics>();
+		m_trajectoryPath    = transform.GetComponent<TrajectoryPath>();
 		m_camera            = FindObjectOfType(typeof(Camera)) as Camera;
 	}
 
