@@ -27,21 +27,21 @@ public class BottomBarButton {
     }
 
     public virtual bool DrawButton(bool bSelected = false, bool bBounce = false) {
-        bool flag = false;
+        bool bPressed = false;
 
         var rect = this.m_selectedImage.m_pixelRect;
-        var gui = UnityEngine.GUI.color;
+        var savedColour = UnityEngine.GUI.color;
 
         if (bSelected) {
             UnityEngine.GUI.color = this.m_glowColor;
             this.m_glowImage.Draw();
-            UnityEngine.GUI.color = gui;
+            UnityEngine.GUI.color = savedColour;
             this.m_selectedImage.Draw();
 
         } else {
             // The out rect is where the pressable button was actually drawn this frame, so the
             // images and label below can follow its movement.
-            flag = GUIManager.Get.GUIHoldableButton(this.m_unselectedImage.m_pixelRect, UnityEngine.Vector2.zero, this.m_unselectedImage.m_pixelRect, this.m_unselectedImage.m_texture, true, out rect, bBounce, 1024f);
+            bPressed = GUIManager.Get.GUIHoldableButton(this.m_unselectedImage.m_pixelRect, UnityEngine.Vector2.zero, this.m_unselectedImage.m_pixelRect, this.m_unselectedImage.m_texture, true, out rect, bBounce, 1024f);
         }
 
         // Offset of the drawn button from its rest position; zero when selected, because rect is
@@ -69,7 +69,7 @@ public class BottomBarButton {
         UnityEngine.GUI.Label(this.m_textRect, this.m_text, GUIManager.Get.m_bodyGUIStyle);
         this.m_textRect.x -= x;
         this.m_textRect.y -= y;
-        UnityEngine.GUI.color = gui;
-        return flag;
+        UnityEngine.GUI.color = savedColour;
+        return bPressed;
     }
 }

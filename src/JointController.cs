@@ -210,16 +210,16 @@ public class JointController : MonoBehaviour
 	{
 		// This follows the chain of connected bodies, so the part ignores every collider it hangs
 		// from. The chain ends at a body with no joint or no connected body.
-		Rigidbody rigidbody = this.m_joint.connectedBody;
-		while (rigidbody != null)
+		Rigidbody connectedBody = this.m_joint.connectedBody;
+		while (connectedBody != null)
 		{
-			GameObject gameObject = rigidbody.gameObject;
-			if (gameObject.collider)
+			GameObject goConnected = connectedBody.gameObject;
+			if (goConnected.collider)
 			{
-				Physics.IgnoreCollision(base.collider, gameObject.collider, bIgnore);
+				Physics.IgnoreCollision(base.collider, goConnected.collider, bIgnore);
 			}
-			Joint joint = gameObject.GetComponent<Joint>();
-			rigidbody = ((!joint) ? null : joint.connectedBody);
+			Joint joint = goConnected.GetComponent<Joint>();
+			connectedBody = ((!joint) ? null : joint.connectedBody);
 		}
 	}
 
@@ -232,8 +232,8 @@ public class JointController : MonoBehaviour
 		}
 		else if (this.m_bObjectActive != bActive)
 		{
-			Renderer[] componentsInChildren = base.GetComponentsInChildren<Renderer>();
-			foreach (Renderer renderer in componentsInChildren)
+			Renderer[] renderers = base.GetComponentsInChildren<Renderer>();
+			foreach (Renderer renderer in renderers)
 			{
 				renderer.enabled = bActive;
 			}
