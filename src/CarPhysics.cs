@@ -931,14 +931,17 @@ public class CarPhysics : MonoBehaviour
         m_fHandbrakeTimer = 1.0f;
 
         // Sideways friction ramps back linearly over fSeconds while m_fHandbrakeTimer runs from 1
-        // to 0. The loop also ends once the handbrake is pressed again.
+        // to 0. The loop also ends once the handbrake is pressed again, which keeps its grip.
         while (m_vFrictionMultiplier.x < m_settingsBackup.m_vFrictionMultiplier.x && !m_bHandbrake)
         {
             m_vFrictionMultiplier.x += fDiff * (Time.deltaTime / fSeconds);
             m_fHandbrakeTimer -= (Time.deltaTime / fSeconds);
             yield return 0;
         }
-        m_vFrictionMultiplier.x = m_settingsBackup.m_vFrictionMultiplier.x;
+        if (!m_bHandbrake)
+        {
+            m_vFrictionMultiplier.x = m_settingsBackup.m_vFrictionMultiplier.x;
+        }
         m_fHandbrakeTimer = 0.0f;
     }
 

@@ -483,9 +483,9 @@ public class TrafficAI : MonoBehaviour
                     vExplosionRight = -vExplosionRight;
 					vExplosionUp = -vExplosionUp;
                 }
-                m_rigidbody.AddForce(vExplosionRight * fImpactStrength * k_fCrashStrengthForceScale * m_rigidbody.mass, ForceMode.VelocityChange);
-                m_rigidbody.AddTorque(vExplosionRight * fImpactStrength * k_fCrashStrengthTorqueScale * (1.0f + m_rigidbody.angularDrag) * m_rigidbody.mass, ForceMode.VelocityChange);
-                m_rigidbody.AddTorque(vExplosionUp * fImpactStrength * k_fCrashStrengthTorqueScale * (1.0f + m_rigidbody.angularDrag) * m_rigidbody.mass, ForceMode.VelocityChange);
+                m_rigidbody.AddForce(vExplosionRight * fImpactStrength * k_fCrashStrengthForceScale * m_rigidbody.mass, ForceMode.Impulse);
+                m_rigidbody.AddTorque(vExplosionRight * fImpactStrength * k_fCrashStrengthTorqueScale * (1.0f + m_rigidbody.angularDrag) * m_rigidbody.mass, ForceMode.Impulse);
+                m_rigidbody.AddTorque(vExplosionUp * fImpactStrength * k_fCrashStrengthTorqueScale * (1.0f + m_rigidbody.angularDrag) * m_rigidbody.mass, ForceMode.Impulse);
 				ChangeAIState(EAIState.k_eResetting);
 			}
 			else
@@ -545,8 +545,8 @@ public class TrafficAI : MonoBehaviour
 	void OnTriggerEnter(Collider coll)
 	{
 		// Because the car is a trigger during reset, overlap shows up here too and restarts the
-		// clear-wait.
-		if (m_eAIState == EAIState.k_eResetting && m_eResetState == EResetState.k_eWaitingForNoCollision)
+		// clear-wait. Other triggers, such as the road sections, block nothing.
+		if (m_eAIState == EAIState.k_eResetting && m_eResetState == EResetState.k_eWaitingForNoCollision && !coll.isTrigger)
 		{
 			m_transform.position = m_vStartPosition + Vector3.up * k_fResetAvoidCollisionHeight;
 			m_fStuckTimer = k_fStuckTime;

@@ -4,8 +4,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// AI: the felon follows its route, a chasing car navigates to its target, traffic keeps its lane and
-// stops at junction lights. Roads and extra cars are built here from plain objects, before the level's own.
+// AI: the felon follows its route, a chasing car navigates to its target, traffic keeps its lane,
+// stops at junction lights, is knocked aside by heavier bodies and is reset to its start. Roads and extra cars are
+// built here from plain objects, before the level's own.
 public class AiTests
 {
 	private static Transform Part(Transform tParent, float fX, float fZ)
@@ -195,6 +196,58 @@ public class AiTests
 			Assert.True(!bLights || Time.time % 4.0f < 0.5f, "left at " + Time.time);
 			world.RunUntil(() => pos().z > 60.0f, 600);
 			Assert.InRange(pos().x, 95.8f, 96.2f);
+		}
+	}
+
+	// A level with a traffic car in a lane of a road 95 m to the player's right. Answers the car.
+	private static GameObject TrafficOnARoad(World world)
+	{
+		GameObject goTraffic = null;
+		DrivingTests.Play(world, GameManager.EControlType.kDPad, false, go =>
+		{
+			Road(90.0f, 0.0f, 60.0f);
+			goTraffic = Car("Traffic", new Vector3(95.0f, 0.25f, 0.0f), false);
+			goTraffic.AddComponent<TrafficAI>();
+			goTraffic.SetActive(true);
+			Traffic();
+		});
+		return goTraffic;
+	}
+
+	// A traffic car reset far from the camera goes back to its start, hidden, and shows there once the spot has stayed
+	// clear for 3 s, then drives on. The road it starts on is no car in its way.
+	[Fact]
+	public void AResetTrafficCarShowsAgainAtItsStart()
+	{
+		using (World world = new World())
+		{
+			GameObject goTraffic = TrafficOnARoad(world);
+			Vector3 vStart = goTraffic.transform.position;
+			goTraffic.transform.position = new Vector3(70.0f, vStart.y, 40.0f);
+			goTraffic.GetComponent<TrafficAI>().ChangeAIState(TrafficAI.EAIState.k_eResetting);
+			Engine.Frames(2);
+			Assert.False(goTraffic.renderer.enabled);
+			world.RunUntil(() => goTraffic.renderer.enabled, 600);
+			Assert.True((goTraffic.transform.position - vStart).magnitude < 0.5f, "shown at " + goTraffic.transform.position);
+			world.RunUntil(() => goTraffic.transform.position.z > vStart.z + 2.0f, 300);
+		}
+	}
+
+	// A hard hit from a heavier body knocks a traffic car aside, no faster than the crash's full strength (25 m/s) and
+	// the hit's own speed give it.
+	[Fact]
+	public void AHardHitFromAHeavierBodyKnocksATrafficCarAside()
+	{
+		using (World world = new World())
+		{
+			GameObject goTraffic = TrafficOnARoad(world);
+			GameObject goTruck = Car("Truck", new Vector3(88.0f, 0.25f, 0.0f), false);
+			goTruck.rigidbody.mass = 1000.0f;
+			goTruck.SetActive(true);
+			goTruck.rigidbody.velocity = Vector3.right * 20.0f;
+			float fSpeed = 0.0f;
+			world.RunUntil(() => (fSpeed = Mathf.Max(fSpeed, goTraffic.rigidbody.velocity.magnitude)) > 10.0f && goTraffic.rigidbody.velocity.magnitude < fSpeed, 60);
+			Assert.True(fSpeed < 45.0f, "knocked at " + fSpeed + " m/s");
 		}
 	}
 }

@@ -1,7 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// The rules of the car and its effects: how a hit moves a car (in the host's level scene), how a wake scrolls.
+// The rules of the car and its effects: how a hit moves a car (in the host's level scene), how the handbrake takes
+// and gives back grip, how a wake scrolls.
 public class CarRulesTests
 {
 	private const float k_fSpeed = 15.0f;
@@ -30,6 +31,29 @@ public class CarRulesTests
 			Engine.Frames(2);
 			Vector3 v = goCar.rigidbody.velocity;
 			Assert.True(Mathf.Abs(v.z) < 0.5f && v.x < k_fSpeed * 0.45f, "player's velocity after the hit " + v);
+		}
+	}
+
+	// The handbrake halves the car's sideways grip; let go, the grip comes back over as long as it was held. Pulled
+	// again before the grip is back, it halves it again and keeps it so while held.
+	[Fact]
+	public void TheHandbrakePulledAgainWhileTheGripReturnsHoldsIt()
+	{
+		using (World world = new World())
+		{
+			DrivingTests.Play(world, GameManager.EControlType.kDPad);
+			GameObject goFelon = GameObject.Find("Felon");
+			goFelon.GetComponent<DriveAI>().enabled = false;
+			CarPhysics car = goFelon.GetComponent<CarPhysics>();
+			float fGrip = car.m_vFrictionMultiplier.x;
+			car.SetControls(0.0f, 0.0f, true);
+			Engine.Frames(60);
+			car.SetControls(0.0f, 0.0f, false);
+			Engine.Frames(20);
+			Assert.InRange(car.m_vFrictionMultiplier.x, fGrip * 0.6f, fGrip * 0.9f);
+			car.SetControls(0.0f, 0.0f, true);
+			Engine.Frames(30);
+			Assert.Equal(fGrip * 0.5f, car.m_vFrictionMultiplier.x, 3);
 		}
 	}
 
